@@ -1,0 +1,18 @@
+// Stands in for the game engine's ScriptableObject: a data asset that Resources.Load fills from its file.
+using System;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
+
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			return (ScriptableObject)Activator.CreateInstance(type, true);
+		}
+	}
+}
