@@ -359,7 +359,7 @@ namespace SRPG
 					var prev = unit.IsUnitCondition(cond);
 					var curr = GUILayout.Toggle(prev, cond.ToString());
 					// Only acts when a toggle changes. Checking a box attaches the condition as a
-					// curse, and unchecking attaches a Devolution entry to remove it.
+					// FailCondition, and unchecking attaches a CureCondition to remove it.
 					if (prev != curr)
 					{
 						var condAtt = new CondAttachment();
@@ -370,7 +370,7 @@ namespace SRPG
 						condAtt.skill = null;
 						condAtt.CheckTarget = unit;
 						condAtt.CheckTiming = EffectCheckTimings.ActionStart;
-						condAtt.CondType = curr ? ConditionEffectTypes.CurseAbnormal : ConditionEffectTypes.Devolution;
+						condAtt.CondType = curr ? ConditionEffectTypes.FailCondition : ConditionEffectTypes.CureCondition;
 						condAtt.Condition = cond;
 						condAtt.UseCondition = ESkillCondition.None;
 

@@ -114,6 +114,7 @@ namespace SRPG
         {
             Forward,
             Back,
+            OnClick_DecideButton,
         }
 
         public enum CHEAT_TYPE
@@ -249,7 +250,7 @@ namespace SRPG
 					{
 						continue;
 					}
-					if (unit.UnitType == EUnitType.Player && unit.IsDead)
+					if (unit.Side == EUnitSide.Player && unit.IsDead)
 					{
 						continue;
 					}
@@ -391,7 +392,7 @@ namespace SRPG
 						controller.gameObject.SetActive(false);
 						AddTreasureCount(1);
 					}
-					if (controller.Unit.UnitType == EUnitType.Player)
+					if (controller.Unit.Side == EUnitSide.Player)
 					{
 						controller.UpdateBadStatus();
 						SkillData castSkill = controller.Unit.CastSkill;

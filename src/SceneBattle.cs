@@ -1268,7 +1268,7 @@ namespace SRPG
                                     {
                                         for (int i = 0; i < unit.Job.LearnAbilitys.Count; i++)
                                         {
-                                            if (GUILayout.Button(unit.BattleAbilitys[i].AbilityName, new GUILayoutOption[0]))
+                                            if (GUILayout.Button(unit.Job.LearnAbilitys[i].AbilityName, new GUILayoutOption[0]))
                                             {
                                             }
                                         }

@@ -1,79 +1,201 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using SRPG;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace BattleHost
 {
-	// Plays the engine's part: runs frames and takes commands one a line (stdin, or the file given).
-	//   play NAME      start the event script Resources/Events/NAME
-	//   frames N [DT]  run N frames of DT seconds (default 1/30)
+	// Plays the engine's part. Arguments: [QUEST_ID] [--online] [COMMAND_FILE]. With a quest id it
+	// loads the scene "Battle" for that quest (offline, or online against the game server stand-in
+	// started here). Commands, one a line (stdin, or the file given):
+	//   frames N [DT]            run N frames of DT seconds (default 1/30)
+	//   click NAME               click a button by its object name, or an IMGUI control by its text
+	//   tap X Y                  press and release the pointer at screen pixel (X, Y)
+	//   drag X0 Y0 X1 Y1 N       press at (X0, Y0), move to (X1, Y1) over N frames, release
+	//   gui                      the controls of the last OnGUI pass
+	//   state                    the scene's state, its units, arrows and buttons
+	//   cell X Y                 the screen pixel of a map cell's centre
+	//   play NAME                start the event script Resources/Events/NAME
+	// Logs (state changes, views shown, popups) and sounds are printed as they happen.
 	internal class Program
 	{
+		private const float FrameTime = 1f / 30f;
+
 		private static EventScript.Sequence mSequence;
 		private static EventAction mShownAction;
+		private static int mSoundsShown;
 
 		private static int Main(string[] args)
 		{
-			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			TextReader input = Console.In;
+			string quest = null;
+			bool online = false;
+			foreach (string arg in args)
+			{
+				if (arg == "--online")
+					online = true;
+				else if (File.Exists(arg))
+					input = new StreamReader(arg);
+				else
+					quest = arg;
+			}
+			GameServer.ApiServer server = null;
+			if (quest != null)
+			{
+				if (online)
+				{
+					int port = new Random().Next(20000, 40000);
+					server = GameServer.ApiServer.Start(port);
+					Network.SiteHost = "http://127.0.0.1:" + port;
+					Network.Mode = Network.EConnectMode.Online;
+				}
+				GlobalVars.SelectedQuestID = quest;
+				SceneManager.LoadScene("Battle");
+				RunFrames(1, FrameTime);
+			}
 			string line;
 			while ((line = input.ReadLine()) != null)
 			{
-				string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				if (words.Length == 0 || words[0].StartsWith("#"))
-				{
+				string[] w = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length == 0 || w[0].StartsWith("#"))
 					continue;
-				}
 				Console.WriteLine("> " + line.Trim());
-				switch (words[0])
+				switch (w[0])
 				{
-					case "play":
-						EventScript script = Resources.Load<EventScript>("Events/" + words[1]);
-						if (script == null)
+					case "frames":
+						RunFrames(int.Parse(w[1]), w.Length > 2 ? F(w[2]) : FrameTime);
+						break;
+					case "click":
+						string name = line.Trim().Substring(6);
+						if (!EngineHost.ClickButton(name))
 						{
-							Console.WriteLine("no event script " + words[1]);
-							break;
+							EngineHost.QueueGUIClick(name);
 						}
-						mSequence = script.OnStart(0);
+						RunFrames(1, FrameTime);
+						break;
+					case "tap":
+						Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[1]), F(w[2])), 0);
+						break;
+					case "drag":
+						Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4])), int.Parse(w[5]));
+						break;
+					case "gui":
+						foreach (GUIControlRecord control in EngineHost.LastGUIControls)
+							Console.WriteLine("  " + control);
+						break;
+					case "state":
+						PrintState();
+						break;
+					case "cell":
+						Console.WriteLine("  cell (" + w[1] + ", " + w[2] + ") screen " + Screen(SceneBattle.Instance.CalcGridCenter(int.Parse(w[1]), int.Parse(w[2]))));
+						break;
+					case "play":
+						EventScript script = Resources.Load<EventScript>("Events/" + w[1]);
+						mSequence = script != null ? script.OnStart(0) : null;
+						Console.WriteLine(script != null ? "playing " + w[1] : "no event script " + w[1]);
 						ShowSequence();
 						break;
-					case "frames":
-						float dt = words.Length > 2 ? float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture) : 1f / 30f;
-						for (int i = int.Parse(words[1]); i > 0; --i)
-						{
-							EngineHost.RunFrame(dt);
-							ShowSequence();
-						}
-						break;
 					default:
-						Console.WriteLine("unknown command " + words[0]);
+						Console.WriteLine("unknown command " + w[0]);
 						break;
 				}
 			}
+			if (server != null)
+				server.Stop();
 			return 0;
+		}
+
+		private static float F(string s)
+		{
+			return float.Parse(s, CultureInfo.InvariantCulture);
+		}
+
+		private static void RunFrames(int n, float dt)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				EngineHost.RunFrame(dt);
+				// The game server answers on another thread; the frame that takes its answer waits for it.
+				if (Network.Mode == Network.EConnectMode.Online)
+					System.Threading.Thread.Sleep(1);
+				ShowSequence();
+				while (mSoundsShown < SoundDevice.Speaker.Played.Count)
+					Console.WriteLine("sound: " + SoundDevice.Speaker.Played[mSoundsShown++]);
+			}
+		}
+
+		// Press at from, move to to over n frames, release there.
+		private static void Drag(Vector2 from, Vector2 to, int n)
+		{
+			EngineHost.SetPointer(from, true);
+			RunFrames(1, FrameTime);
+			for (int i = 1; i <= n; i++)
+			{
+				EngineHost.SetPointer(Vector2.Lerp(from, to, (float)i / n), true);
+				RunFrames(1, FrameTime);
+			}
+			EngineHost.SetPointer(to, false);
+			RunFrames(1, FrameTime);
+		}
+
+		private static string Screen(Vector3 world)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(world);
+			return string.Format(CultureInfo.InvariantCulture, "({0:0}, {1:0})", p.x, p.y);
+		}
+
+		private static void PrintState()
+		{
+			SceneBattle scene = SceneBattle.Instance;
+			if (scene == null || scene.Battle == null)
+			{
+				Console.WriteLine("  no battle");
+				return;
+			}
+			BattleCore battle = scene.Battle;
+			Console.WriteLine("  state " + scene.StateName + ", map " + battle.CurrentMap.MapSceneName + ", current " + (battle.CurrentUnit != null ? battle.CurrentUnit.UnitName : "-"));
+			foreach (TacticsUnitController c in TacticsUnitController.Instances)
+			{
+				Unit u = c.Unit;
+				List<string> conds = new List<string>();
+				foreach (EUnitCondition cond in Enum.GetValues(typeof(EUnitCondition)))
+					if (u.IsUnitCondition(cond))
+						conds.Add(cond.ToString());
+				IntVector2 cell = scene.CalcCoord(c.transform.position);
+				RectTransform gauge = c.HPGaugeTransform;
+				string shown = gauge != null && gauge.gameObject.activeInHierarchy ? string.Format(CultureInfo.InvariantCulture, " gauge ({0:0}, {1:0})", gauge.anchoredPosition.x, gauge.anchoredPosition.y) : "";
+				Console.WriteLine(string.Format("  {0} {1}: cell ({2}, {3}) screen {4}{5} HP {6}/{7} jewels {8}{9}{10}", u.Side, u.UnitName, cell.x, cell.y, Screen(c.transform.position), shown,
+					(int)u.CurrentStatus.param.hp, (int)u.MaximumStatus.param.hp, u.Gems, conds.Count > 0 ? " " + string.Join(",", conds) : "", u.IsDead ? " dead" : u.CastSkill != null ? " casting " + u.CastSkill.Name : ""));
+			}
+			for (EUnitDirection dir = EUnitDirection.PositiveX; dir < EUnitDirection.Auto; dir++)
+			{
+				GameObject arrow = GameObject.Find("DirectionArrow_" + dir);
+				if (arrow != null)
+					Console.WriteLine("  arrow " + dir + " screen " + Screen(arrow.transform.position));
+			}
+			List<string> buttons = new List<string>();
+			foreach (GameObject root in new GameObject[] { scene.gameObject, GameObject.Find("ConfirmBox") })
+				if (root != null)
+					foreach (Button b in root.GetComponentsInChildren<Button>())
+						buttons.Add(b.name);
+			Console.WriteLine("  buttons: " + string.Join(", ", buttons));
 		}
 
 		private static void ShowSequence()
 		{
 			if (mSequence == null)
-			{
 				return;
-			}
 			EventAction action = mSequence.Current;
 			if (action == mShownAction)
-			{
 				return;
-			}
-			string when = string.Format(System.Globalization.CultureInfo.InvariantCulture, "t={0:0.00}s: ", Time.time);
-			if (action != null)
-			{
-				Console.WriteLine(when + "action starts: " + action.GetType().Name);
-			}
-			else
-			{
-				Console.WriteLine(when + "script ends");
+			string when = string.Format(CultureInfo.InvariantCulture, "t={0:0.00}s: ", Time.time);
+			Console.WriteLine(when + (action != null ? "action starts: " + action.GetType().Name : "script ends"));
+			if (action == null)
 				mSequence = null;
-			}
 			mShownAction = action;
 		}
 	}

@@ -88,10 +88,11 @@ namespace UnityEngine
 			return text;
 		}
 
+		// The selected tab takes no click, so a later control with the same text gets it.
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options)
 		{
 			for (int i = 0; i < texts.Length; i++)
-				if (GUI.Hit(texts[i]))
+				if (i != selected && GUI.Hit(texts[i]))
 					selected = i;
 			GUI.Record("Toolbar", string.Join("|", texts), selected.ToString());
 			return selected;

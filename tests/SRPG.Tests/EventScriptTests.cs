@@ -10,7 +10,7 @@ namespace SRPG.Tests
 		public void WaitHoldsTheNextActionForItsSecondsOfGameTimeAndAZeroWaitEndsOnItsFirstFrame()
 		{
 			EngineHost.Reset();
-			EventScript script = Resources.Load<EventScript>("Events/test_wait");
+			EventScript script = Resources.Load<EventScript>("Events/ev_0001_clear");
 			EventScript.Sequence seq = script.OnStart(0);
 			EventAction wait = seq.Current;
 			EventAction zeroWait = script.Sequences[0].Actions[1];

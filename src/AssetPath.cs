@@ -1,0 +1,10 @@
+namespace SRPG
+{
+	public static class AssetPath
+	{
+		public static string SkillScene(string name)
+		{
+			return "SkillScenes/" + name;
+		}
+	}
+}

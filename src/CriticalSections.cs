@@ -1,0 +1,8 @@
+namespace SRPG
+{
+	[System.Flags]
+	public enum CriticalSections
+	{
+		SceneChange = 1,
+	}
+}

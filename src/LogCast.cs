@@ -1,0 +1,8 @@
+namespace SRPG
+{
+	public class LogCast : BattleLogData
+	{
+		public Unit self;
+		public ECastTypes type;
+	}
+}

@@ -1,0 +1,6 @@
+namespace SRPG
+{
+	public class LogMapEnd : BattleLogData
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace SRPG
+{
+	public class LogTurnEnd : BattleLogData
+	{
+		public Unit self;
+	}
+}

@@ -1,0 +1,7 @@
+namespace SRPG
+{
+	public class LogUnitEnd : BattleLogData
+	{
+		public Unit self;
+	}
+}

@@ -1,0 +1,7 @@
+namespace SRPG
+{
+	public class LogUnitStart : BattleLogData
+	{
+		public Unit self;
+	}
+}

@@ -1,0 +1,8 @@
+namespace SRPG
+{
+	public class MultiFuid
+	{
+		public string fuid;
+		public string status;
+	}
+}

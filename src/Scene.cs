@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SRPG
+{
+	/// <summary>
+	/// Base of the game's scene scripts (SceneBattle).
+	/// </summary>
+	public class Scene : MonoBehaviour
+	{
+	}
+}

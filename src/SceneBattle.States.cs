@@ -1,0 +1,277 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SRPG
+{
+	public partial class SceneBattle : Scene
+	{
+		/// <summary>
+		/// Moving the current unit on the map; VirtualStickInput is the one way there is.
+		/// </summary>
+		public abstract class MoveInput
+		{
+			public SceneBattle SceneOwner { get; set; }
+
+			public virtual bool IsBusy
+			{
+				get { return false; }
+			}
+
+			public virtual void Reset()
+			{
+			}
+
+			public virtual void Start()
+			{
+			}
+
+			public virtual void End()
+			{
+			}
+
+			public virtual void Update()
+			{
+			}
+
+			/// <summary>Attacks target from where the unit stands, unless it has acted.</summary>
+			protected void SelectAttackTarget(Unit target)
+			{
+				Unit unit = this.SceneOwner.Battle.CurrentUnit;
+				if (!unit.IsActed)
+				{
+					this.SceneOwner.OnSelectSkillTarget(target.x, target.y, unit.GetAttackSkill(), true);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The player's command for the current unit: it moves by the move input while the menu
+		/// offers attack, skill, the grid event of its cell and the end of its turn. A command
+		/// waits until the unit stands still.
+		/// </summary>
+		private class State_MapCommand : State<SceneBattle>
+		{
+			private MoveInput mMoveInput;
+			private TacticsUnitController mController;
+			private string mCommand;
+
+			public override void Begin(SceneBattle self)
+			{
+				this.mController = self.FindUnitController(self.mBattle.CurrentUnit);
+				self.mBattleUI.OnCommandSelectStart();
+				// The gauges show the attack previews; a tap on a target's gauge attacks it.
+				foreach (TacticsUnitController controller in self.mTacticsUnits)
+				{
+					Unit unit = controller.Unit;
+					controller.ShowHPGauge(!unit.IsDead && (unit.CastSkill == null || unit.CastSkill.CastType != ECastTypes.Jump));
+				}
+				this.mMoveInput = self.CreateMoveInput();
+				this.mMoveInput.Start();
+			}
+
+			public override void Update(SceneBattle self)
+			{
+				this.mMoveInput.Update();
+				if (this.mCommand == null || this.mMoveInput.IsBusy || !this.mController.isIdle || !self.IsInState<State_MapCommand>())
+				{
+					return;
+				}
+				Unit unit = self.mBattle.CurrentUnit;
+				string command = this.mCommand;
+				this.mCommand = null;
+				if (command == "EndTurn")
+				{
+					self.GotoState<State_InputDirection>();
+				}
+				else if (unit.IsActed)
+				{
+					Debug.Log(unit.UnitName + " has acted");
+					self.mBattleUI.OnSkillSelectEnd();
+					self.mBattleUI.OnCommandSelectStart();
+				}
+				else if (command == "Attack")
+				{
+					self.StepToNear(unit);
+					self.GotoSelectTarget(unit.GetAttackSkill(), self.GotoMapCommand, self.OnSelectSkillTarget, null, true);
+				}
+				else if (command == "Skill")
+				{
+					self.StepToNear(unit);
+					self.GotoState<State_SelectSkillV2>();
+				}
+				else if (self.IsGridEventCell(self.CalcCoord(this.mController.CenterPosition)))
+				{
+					self.GotoState<State_SelectGridEventV2>();
+				}
+				else
+				{
+					Debug.Log("no grid event here");
+					self.mBattleUI.OnCommandSelectStart();
+				}
+			}
+
+			public override void End(SceneBattle self)
+			{
+				this.mMoveInput.End();
+				self.mBattleUI.OnCommandSelectEnd();
+				self.HideAllHPGauges();
+			}
+
+			public void OnCommand(SceneBattle self, string command)
+			{
+				this.mCommand = command;
+			}
+		}
+
+		private bool IsGridEventCell(IntVector2 cell)
+		{
+			return this.mBattle.CurrentMap.Events.Exists(e => e.x == cell.x && e.y == cell.y && e.trigger == EEventTrigger.ExecuteOnGrid);
+		}
+
+		/// <summary>The auto unit acts through the battle, then walks its route on the map.</summary>
+		private class State_MapCommandAI : State<SceneBattle>
+		{
+			private TacticsUnitController mController;
+
+			public override void Begin(SceneBattle self)
+			{
+				Unit unit = self.mBattle.CurrentUnit;
+				this.mController = self.FindUnitController(unit);
+				int x = unit.x;
+				int y = unit.y;
+				GridMap<int> walkable = self.CreateCurrentAccessMap();
+				self.mBattle.ExecuteAI();
+				if (this.mController != null && (unit.x != x || unit.y != y))
+				{
+					Vector3[] path = self.FindPath(x, y, unit.x, unit.y, unit.DisableMoveGridHeight, walkable);
+					if (path != null)
+					{
+						this.mController.StartMove(path, -1f);
+					}
+					else
+					{
+						this.mController.transform.position = self.CalcGridCenter(unit.x, unit.y);
+					}
+				}
+			}
+
+			public override void Update(SceneBattle self)
+			{
+				if (this.mController != null && !this.mController.isIdle)
+				{
+					self.SetCameraTarget(this.mController.transform.position);
+					return;
+				}
+				if (!self.IsCameraMoving)
+				{
+					self.GotoState<State_WaitForLog>();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Choosing the target of a skill: its range is shown from the unit's cell; a tap on a cell
+		/// in range (on a unit it may target, for a skill without an area) accepts, a tap outside
+		/// the range or Back cancels.
+		/// </summary>
+		private class State_SelectTargetV2 : State<SceneBattle>
+		{
+			private GridMap<bool> mRange;
+
+			public override void Begin(SceneBattle self)
+			{
+				Unit unit = self.mBattle.CurrentUnit;
+				IntVector2 cell = self.CalcCoord(self.FindUnitController(unit).CenterPosition);
+				this.mRange = self.mBattle.CreateSelectGridMap(unit, cell.x, cell.y, self.mTargetSelectorParam.Skill);
+				self.mTacticsSceneRoot.ShowGridLayer(1, this.mRange, GameSettings.Instance.Colors.AttackArea, true);
+				self.mTouchController.OnClick += this.OnClick;
+				self.mOnRequestStateChange = this.OnStateChange;
+				Debug.Log("select target: " + self.mTargetSelectorParam.Skill.Name);
+			}
+
+			public override void End(SceneBattle self)
+			{
+				self.mTouchController.OnClick -= this.OnClick;
+				self.mOnRequestStateChange = null;
+				self.mTacticsSceneRoot.HideGridLayer(1);
+			}
+
+			private void OnClick(Vector2 screenPosition)
+			{
+				IntVector2 cell = this.self.CalcClickedGrid(screenPosition);
+				if (!this.mRange.isValid(cell.x, cell.y) || !this.mRange.get(cell.x, cell.y))
+				{
+					this.self.mTargetSelectorParam.OnCancel();
+					return;
+				}
+				Unit unit = this.self.mBattle.CurrentUnit;
+				SkillData skill = this.self.mTargetSelectorParam.Skill;
+				Unit target = this.self.mBattle.Units.Find(u => u.x == cell.x && u.y == cell.y && u != unit && !u.IsDead);
+				if (cell == this.self.CalcCoord(this.self.FindUnitController(unit).CenterPosition))
+				{
+					target = unit;
+				}
+				bool canTarget = target != null && this.self.mBattle.CheckSkillTarget(unit, target, skill);
+				if (skill.SkillParam.scope == 0 && !canTarget)
+				{
+					return;
+				}
+				((SelectTargetPositionWithSkill)this.self.mTargetSelectorParam.OnAccept)(cell.x, cell.y, skill, canTarget);
+			}
+
+			private void OnStateChange(StateTransitionTypes req)
+			{
+				if (req == StateTransitionTypes.Back)
+				{
+					this.self.mTargetSelectorParam.OnCancel();
+				}
+			}
+		}
+
+		// Another player's unit: replayed by the multiplayer side.
+		private class State_MapCommandMultiPlay : State<SceneBattle>
+		{
+		}
+
+		private class State_MapCommandVersus : State<SceneBattle>
+		{
+		}
+
+		/// <summary>
+		/// After a multiplayer loss the room agrees to continue or retreat; the room's owner is
+		/// asked, the others follow its choice.
+		/// </summary>
+		private class State_MultiPlayContinue : State_MultiPlayContinueBase
+		{
+			protected override void OpenUI(bool roomOwner)
+			{
+				if (roomOwner)
+				{
+					GameManager gm = GR.MonoSingleton<GameManager>.Instance;
+					UIUtility.ConfirmBox(LocalizedText.Get("sys.CONFIRM_CONTINUE", new object[] { gm.Player.Coin, gm.MasterParam.FixParam.ContinueCoinCost }), null, this.OnContinue, this.OnRetreat, null, false, -1);
+				}
+			}
+
+			private void OnContinue(GameObject dialog)
+			{
+				GlobalVars.SelectedMultiPlayContinue = GlobalVars.EMultiPlayContinue.CONTINUE;
+			}
+
+			private void OnRetreat(GameObject dialog)
+			{
+				GlobalVars.SelectedMultiPlayContinue = GlobalVars.EMultiPlayContinue.CANCEL;
+			}
+
+			protected override void ExecContinue(List<int> units)
+			{
+				this.self.mBattle.ContinueStart(this.BtlID, this.Seed);
+				this.self.GotoState<State_WaitForLog>();
+			}
+
+			protected override void Cancel()
+			{
+				this.self.GotoState<State_ExitQuest>();
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace SRPG
+{
+	public enum SkillDmgDispType
+	{
+		NONE,
+	}
+}

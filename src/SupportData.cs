@@ -1,0 +1,9 @@
+namespace SRPG
+{
+	public class SupportData
+	{
+		public string FUID;
+		public string PlayerName;
+		public string unit;
+	}
+}
