@@ -598,6 +598,7 @@ namespace SRPG
                         // No coins for a continue ends the quest, CantContinue fails the flow
                         // node, and any other error retries the request.
                         case Network.EErrCode.ContinueCostShort:
+                            Network.RemoveAPI();
                             self.GotoState<State_ExitQuest>();
                             return;
 
@@ -686,6 +687,10 @@ namespace SRPG
                         if (unit2 != null)
                         {
                             unit2.UpdateBadStatus();
+                        }
+                        else
+                        {
+                            this.mScene.AddUnitController(playerUnits[i]);
                         }
                         i++;
                     }

@@ -87,7 +87,7 @@ namespace SRPG
 						self.MultiPlayLog("[PUN] recv GRID_EVENT");
 					else if (input.c == (int)SceneBattle.EMultiPlayCommand.UNIT_END)
 						self.MultiPlayLog("[PUN] recv UNIT_END");
-					else if (input.c == (int)SceneBattle.EMultiPlayCommand.TIME_LIMIT)
+					else if (input.c == (int)SceneBattle.EMultiPlayCommand.UNIT_TIME_LIMIT)
 						self.MultiPlayLog("[PUN] recv TIME_LIMIT");
 
 					mRecv.Add(input);
@@ -412,7 +412,7 @@ namespace SRPG
 							self.Battle.CommandWait((EUnitDirection)input.d);
 							wait_next_unit = 1;
 						}
-						else if (input.c == (int)SceneBattle.EMultiPlayCommand.TIME_LIMIT)
+						else if (input.c == (int)SceneBattle.EMultiPlayCommand.UNIT_TIME_LIMIT)
 						{
 							if (this.mGridX != input.gx || this.mGridY != input.gy)
 							{

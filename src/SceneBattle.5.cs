@@ -85,6 +85,8 @@ namespace SRPG
             UNIT_END,
             UNIT_TIME_LIMIT,
             UNIT_XYDIR,
+            POS_ROT,
+            ROUTE_POINT,
             NUM
         }
 

@@ -112,8 +112,10 @@ namespace SRPG
 		{
 			GameManager gm = MonoSingleton<GameManager>.Instance;
 			this.mBattle = new BattleCore();
-			this.mBattle.Load(GlobalVars.SelectedQuestID, gm.MasterParam, gm.Player, GlobalVars.SelectedSupport, 0L, 0);
+			// No battle start request exists: the battle's id is made here, for the server to tell battles apart.
+			this.mBattle.Load(GlobalVars.SelectedQuestID, gm.MasterParam, gm.Player, GlobalVars.SelectedSupport, System.DateTime.UtcNow.Ticks, 0);
 			this.mCurrentQuest = this.mBattle.GetQuest();
+			this.InitMultiPlay();
 			this.mStartQuestState = (QuestStates)PlayerPrefs.GetInt(this.QuestStateKey, (int)QuestStates.New);
 			this.CreateUI();
 			this.GotoMapStart();
@@ -134,6 +136,7 @@ namespace SRPG
 				UnityEngine.Object.Destroy(this.mEventSequence.gameObject);
 				this.mEventSequence = null;
 			}
+			this.UpdateMultiPlay();
 			if (this.mState != null)
 			{
 				this.mState.Update(this);
@@ -523,6 +526,10 @@ namespace SRPG
 					return;
 				}
 				BattleLogData log = self.mBattle.Logs.Peek;
+				if (!(log is LogDamage))
+				{
+					self.HideAllHPGauges();
+				}
 				if (log == null)
 				{
 					self.GotoMapCommand();

@@ -36,6 +36,13 @@ namespace SRPG
 			public float x;
 			public float z;
 			public float r;
+
+			// A known command on a cell of the map, naming a unit that exists or none.
+			public bool IsValid(SceneBattle self)
+			{
+				return this.c > 0 && this.c < (int)EMultiPlayCommand.NUM && this.u >= -1 && this.u < self.mBattle.AllUnits.Count
+					&& this.d >= 0 && self.mBattle.CurrentMap[this.gx, this.gy] != null;
+			}
 		}
 
 		private bool IsInRoom
@@ -89,16 +96,21 @@ namespace SRPG
 			this.SendInput(EMultiPlayCommand.MOVE_START, unit.x, unit.y, (int)unit.Direction);
 		}
 
+		// The unit's place on its way; a route point with nothing sent after it is moved on.
 		private void SendInputMove(Unit unit, TacticsUnitController controller)
 		{
-			this.SendInput(EMultiPlayCommand.MOVE, unit.x, unit.y, (int)unit.Direction);
-			if (this.mSendList.Count > 0)
+			if (!this.IsInRoom)
 			{
-				MultiPlayInput input = this.mSendList[this.mSendList.Count - 1];
-				input.x = controller.transform.position.x;
-				input.z = controller.transform.position.z;
-				input.r = controller.transform.eulerAngles.y;
+				return;
 			}
+			if (this.mSendList.Count == 0 || this.mSendList[this.mSendList.Count - 1].c != (int)EMultiPlayCommand.ROUTE_POINT)
+			{
+				this.SendInput(EMultiPlayCommand.ROUTE_POINT, unit.x, unit.y, (int)unit.Direction);
+			}
+			MultiPlayInput input = this.mSendList[this.mSendList.Count - 1];
+			input.x = controller.transform.position.x;
+			input.z = controller.transform.position.z;
+			input.r = controller.transform.eulerAngles.y;
 		}
 
 		private void SendInputMoveEnd(Unit unit, bool cancel)
@@ -106,9 +118,14 @@ namespace SRPG
 			this.SendInput(cancel ? EMultiPlayCommand.MOVE_CANCEL : EMultiPlayCommand.MOVE_END, unit.x, unit.y, (int)unit.Direction);
 		}
 
+		// A cell is sent when it differs from the last one sent in this message.
 		private void SendInputGridXY(Unit unit, int x, int y, EUnitDirection dir)
 		{
-			this.SendInput(EMultiPlayCommand.GRID_XY, x, y, (int)dir);
+			MultiPlayInput last = this.mSendList.FindLast(m => m.c == (int)EMultiPlayCommand.GRID_XY);
+			if (last == null || last.gx != x || last.gy != y || last.d != (int)dir)
+			{
+				this.SendInput(EMultiPlayCommand.GRID_XY, x, y, (int)dir);
+			}
 		}
 
 		private void SendInputGridEvent(Unit unit)
@@ -173,6 +190,10 @@ namespace SRPG
 		private void EndMultiPlayer()
 		{
 			this.SendInputFlush();
+			foreach (MultiPlayerUnit mpu in this.mMultiPlayerUnits)
+			{
+				mpu.End(this);
+			}
 		}
 
 		private void ResetCheckData()
@@ -186,6 +207,7 @@ namespace SRPG
 			this.mRecvContinue.Clear();
 			this.mRecvBattle.Clear();
 			this.mRecvCheck.Clear();
+			this.mMultiPlayerUnits.Clear();
 		}
 	}
 }

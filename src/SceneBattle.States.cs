@@ -206,17 +206,13 @@ namespace SRPG
 				}
 				Unit unit = this.self.mBattle.CurrentUnit;
 				SkillData skill = this.self.mTargetSelectorParam.Skill;
-				Unit target = this.self.mBattle.Units.Find(u => u.x == cell.x && u.y == cell.y && u != unit && !u.IsDead);
-				if (cell == this.self.CalcCoord(this.self.FindUnitController(unit).CenterPosition))
-				{
-					target = unit;
-				}
-				bool canTarget = target != null && this.self.mBattle.CheckSkillTarget(unit, target, skill);
-				if (skill.SkillParam.scope == 0 && !canTarget)
+				IntVector2 own = this.self.CalcCoord(this.self.FindUnitController(unit).CenterPosition);
+				Unit target = this.self.mBattle.Units.Find(u => (u == unit ? own == cell : (u.x == cell.x && u.y == cell.y)) && this.self.mBattle.CheckSkillTarget(unit, u, skill));
+				if (target == null && skill.SkillParam.scope == 0)
 				{
 					return;
 				}
-				((SelectTargetPositionWithSkill)this.self.mTargetSelectorParam.OnAccept)(cell.x, cell.y, skill, canTarget);
+				((SelectTargetPositionWithSkill)this.self.mTargetSelectorParam.OnAccept)(cell.x, cell.y, skill, target != null);
 			}
 
 			private void OnStateChange(StateTransitionTypes req)
@@ -225,52 +221,6 @@ namespace SRPG
 				{
 					this.self.mTargetSelectorParam.OnCancel();
 				}
-			}
-		}
-
-		// Another player's unit: replayed by the multiplayer side.
-		private class State_MapCommandMultiPlay : State<SceneBattle>
-		{
-		}
-
-		private class State_MapCommandVersus : State<SceneBattle>
-		{
-		}
-
-		/// <summary>
-		/// After a multiplayer loss the room agrees to continue or retreat; the room's owner is
-		/// asked, the others follow its choice.
-		/// </summary>
-		private class State_MultiPlayContinue : State_MultiPlayContinueBase
-		{
-			protected override void OpenUI(bool roomOwner)
-			{
-				if (roomOwner)
-				{
-					GameManager gm = GR.MonoSingleton<GameManager>.Instance;
-					UIUtility.ConfirmBox(LocalizedText.Get("sys.CONFIRM_CONTINUE", new object[] { gm.Player.Coin, gm.MasterParam.FixParam.ContinueCoinCost }), null, this.OnContinue, this.OnRetreat, null, false, -1);
-				}
-			}
-
-			private void OnContinue(GameObject dialog)
-			{
-				GlobalVars.SelectedMultiPlayContinue = GlobalVars.EMultiPlayContinue.CONTINUE;
-			}
-
-			private void OnRetreat(GameObject dialog)
-			{
-				GlobalVars.SelectedMultiPlayContinue = GlobalVars.EMultiPlayContinue.CANCEL;
-			}
-
-			protected override void ExecContinue(List<int> units)
-			{
-				this.self.mBattle.ContinueStart(this.BtlID, this.Seed);
-				this.self.GotoState<State_WaitForLog>();
-			}
-
-			protected override void Cancel()
-			{
-				this.self.GotoState<State_ExitQuest>();
 			}
 		}
 	}

@@ -347,7 +347,9 @@ namespace SRPG
 			Vector3 landing = scene.CalcGridCenter(to.x, to.y);
 			if (Mathf.Abs(landing.y - scene.CalcGridCenter(from.x, from.y).y) < 0.01f)
 				return false;
+			// The jump takes over from running.
 			this.mRoute = null;
+			this.mRunning = false;
 			this.mJumpFrom = position;
 			this.mJumpTo = landing;
 			this.mJumpTime = 0f;

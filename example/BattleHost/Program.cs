@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text;
+using System.Text.Json;
+using Photon;
 using SRPG;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,9 +12,10 @@ using UnityEngine.UI;
 
 namespace BattleHost
 {
-	// Plays the engine's part. Arguments: [QUEST_ID] [--online] [COMMAND_FILE]. With a quest id it
-	// loads the scene "Battle" for that quest (offline, or online against the game server stand-in
-	// started here). Commands, one a line (stdin, or the file given):
+	// Plays the engine's part. Arguments: [QUEST_ID] [--online] [--players N] [COMMAND_FILE]. With a
+	// quest id it loads the scene "Battle" for that quest (offline, or online against the game server
+	// stand-in started here); with --players the local player 1 and remote players 2..N (player index
+	// = id) are in the relay's room first. Commands, one a line (stdin, or the file given):
 	//   frames N [DT]            run N frames of DT seconds (default 1/30)
 	//   click NAME               click a button by its object name, or an IMGUI control by its text
 	//   tap X Y                  press and release the pointer at screen pixel (X, Y)
@@ -20,7 +24,13 @@ namespace BattleHost
 	//   state                    the scene's state, its units, arrows and buttons
 	//   cell X Y                 the screen pixel of a map cell's centre
 	//   play NAME                start the event script Resources/Events/NAME
-	// Logs (state changes, views shown, popups) and sounds are printed as they happen.
+	//   remote join ID INDEX     a remote player joins (started) / remote leave ID: leaves the room
+	//   remote send ID JSON      the remote player sends a room message
+	//   remote move ID X Y       ... sends the current unit's move to (X, Y) / remote attack ID X Y:
+	//                            its attack on (X, Y) / remote end ID DIR: its end facing DIR
+	//   remote agree ID          ... sends the local player's last continue or revive choice back
+	// What the local player sends to the room is printed as "sent: ...".
+	// Logs (state changes, views shown, popups), sounds and scene loads are printed as they happen.
 	internal class Program
 	{
 		private const float FrameTime = 1f / 30f;
@@ -28,16 +38,23 @@ namespace BattleHost
 		private static EventScript.Sequence mSequence;
 		private static EventAction mShownAction;
 		private static int mSoundsShown;
+		private static string mScene;
+		private static int mSentShown;
 
 		private static int Main(string[] args)
 		{
 			TextReader input = Console.In;
 			string quest = null;
 			bool online = false;
+			int players = 0;
 			foreach (string arg in args)
 			{
 				if (arg == "--online")
 					online = true;
+				else if (players < 0)
+					players = int.Parse(arg);
+				else if (arg == "--players")
+					players = -1;
 				else if (File.Exists(arg))
 					input = new StreamReader(arg);
 				else
@@ -54,6 +71,10 @@ namespace BattleHost
 					Network.Mode = Network.EConnectMode.Online;
 				}
 				GlobalVars.SelectedQuestID = quest;
+				for (int id = 1; id <= players; id++)
+					Join(id, id, id == 1);
+				QuestTypes type = GR.MonoSingleton<GameManager>.Instance.MasterParam.GetQuest(quest).type;
+				Room.Properties["versus"] = type == QuestTypes.VersusFree || type == QuestTypes.VersusRank;
 				SceneManager.LoadScene("Battle");
 				RunFrames(1, FrameTime);
 			}
@@ -99,6 +120,10 @@ namespace BattleHost
 						Console.WriteLine(script != null ? "playing " + w[1] : "no event script " + w[1]);
 						ShowSequence();
 						break;
+					case "remote":
+						Remote(w);
+						RunFrames(1, FrameTime);
+						break;
 					default:
 						Console.WriteLine("unknown command " + w[0]);
 						break;
@@ -125,7 +150,66 @@ namespace BattleHost
 				ShowSequence();
 				while (mSoundsShown < SoundDevice.Speaker.Played.Count)
 					Console.WriteLine("sound: " + SoundDevice.Speaker.Played[mSoundsShown++]);
+				while (mSentShown < Room.Sent.Count)
+					Console.WriteLine("sent: " + Encoding.UTF8.GetString(Room.Sent[mSentShown++].Data));
+				if (SceneManager.GetActiveScene().name != mScene)
+				{
+					mScene = SceneManager.GetActiveScene().name;
+					Console.WriteLine("scene: " + mScene);
+				}
 			}
+		}
+
+		private static void Join(int id, int index, bool local)
+		{
+			Room.Player player = Room.Join(id, local);
+			player.Properties["playerIndex"] = index;
+			player.Properties["start"] = true;
+		}
+
+		private static void Remote(string[] w)
+		{
+			int id = int.Parse(w[2]);
+			Unit unit = SceneBattle.Instance.Battle.CurrentUnit;
+			switch (w[1])
+			{
+				case "join":
+					Join(id, int.Parse(w[3]), false);
+					break;
+				case "leave":
+					Room.Leave(id);
+					break;
+				case "send":
+					Room.SendAs(id, Encoding.UTF8.GetBytes(string.Join(" ", w, 3, w.Length - 3)));
+					break;
+				// Commands: 1 MOVE_START, 12 ROUTE_POINT, 3 GRID_XY, 4 MOVE_END, 6 ENTRY_BATTLE, 8 UNIT_END.
+				case "move":
+					RemoteInput(id, unit, new int[] { 1, 12, 3, 4 }, int.Parse(w[3]), int.Parse(w[4]), (int)unit.Direction, "");
+					break;
+				case "attack":
+					RemoteInput(id, unit, new int[] { 6 }, int.Parse(w[3]), int.Parse(w[4]), (int)EBattleCommand.Attack, ",\"s\":[\"" + unit.GetAttackSkill().SkillParam.iname + "\"]");
+					break;
+				case "end":
+					RemoteInput(id, unit, new int[] { 8 }, unit.x, unit.y, (int)Enum.Parse(typeof(EUnitDirection), w[3]), "");
+					break;
+				case "agree":
+					Room.Event mine = Room.Sent.FindLast(e => JsonDocument.Parse(e.Data).RootElement.GetProperty("h").GetInt32() == 4);
+					Room.SendAs(id, mine.Data);
+					break;
+			}
+		}
+
+		// An input message of the current unit: the commands c, each on cell (x, y) with d.
+		private static void RemoteInput(int id, Unit unit, int[] c, int x, int y, int d, string more)
+		{
+			SceneBattle scene = SceneBattle.Instance;
+			Vector3 p = scene.CalcGridCenter(x, y);
+			StringBuilder json = new StringBuilder("{\"h\":1,\"b\":" + scene.UnitStartCountTotal + ",\"uid\":" + scene.Battle.AllUnits.IndexOf(unit) + ",\"c\":[" + string.Join(",", c) + "]");
+			object[] values = { x, y, d, p.x, p.z };
+			string[] names = { "gx", "gy", "d", "x", "z" };
+			for (int i = 0; i < names.Length; i++)
+				json.Append(",\"" + names[i] + "\":[" + string.Join(",", Array.ConvertAll(c, n => string.Format(CultureInfo.InvariantCulture, "{0}", values[i]))) + "]");
+			Room.SendAs(id, Encoding.UTF8.GetBytes(json + more + "}"));
 		}
 
 		// Press at from, move to to over n frames, release there.
@@ -168,7 +252,7 @@ namespace BattleHost
 				IntVector2 cell = scene.CalcCoord(c.transform.position);
 				RectTransform gauge = c.HPGaugeTransform;
 				string shown = gauge != null && gauge.gameObject.activeInHierarchy ? string.Format(CultureInfo.InvariantCulture, " gauge ({0:0}, {1:0})", gauge.anchoredPosition.x, gauge.anchoredPosition.y) : "";
-				Console.WriteLine(string.Format("  {0} {1}: cell ({2}, {3}) screen {4}{5} HP {6}/{7} jewels {8}{9}{10}", u.Side, u.UnitName, cell.x, cell.y, Screen(c.transform.position), shown,
+				Console.WriteLine(string.Format("  {0} {1}: cell ({2}, {3}) screen {4}{5} HP {6}/{7} jewels {8}{9}{10}", u.Side + (u.OwnerPlayerIndex > 0 ? " (player " + u.OwnerPlayerIndex + ")" : ""), u.UnitName, cell.x, cell.y, Screen(c.transform.position), shown,
 					(int)u.CurrentStatus.param.hp, (int)u.MaximumStatus.param.hp, u.Gems, conds.Count > 0 ? " " + string.Join(",", conds) : "", u.IsDead ? " dead" : u.CastSkill != null ? " casting " + u.CastSkill.Name : ""));
 			}
 			for (EUnitDirection dir = EUnitDirection.PositiveX; dir < EUnitDirection.Auto; dir++)
