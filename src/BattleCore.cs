@@ -407,7 +407,8 @@ namespace SRPG
 			}
 			foreach (Unit other in this.Units)
 			{
-				if (other != unit && IsOnField(other))
+				// A jump caster away from the field lands back on its cell, so no one may stop there.
+				if (other != unit && !other.IsDead && !other.IsGimmick)
 				{
 					map.set(other.x, other.y, -1);
 				}
