@@ -27,7 +27,13 @@ namespace SRPG
 			this.SkillWindow = this.AddView("SkillWindow", "Back").AddComponent<UnitAbilitySkillList>();
 			this.AddView("InputDirection", "Back");
 			this.AddView("GridEventSelect", "OK", "Back");
-			this.AddView("SupportSelect", "Decide", "Cancel");
+			GameObject supports = this.AddView("SupportSelect", "Decide", "Cancel");
+			// A button per support (named after its player) chooses it.
+			foreach (SupportData support in GR.MonoSingleton<GameManager>.Instance.Player.Supports)
+			{
+				SupportData chosen = support;
+				UIUtility.CreateButton(supports.transform, chosen.PlayerName, delegate { GlobalVars.SelectedSupport.Set(chosen); });
+			}
 			this.AddView("Result", "End", "Restart");
 			for (int i = 0; i < Results.Length; i++)
 				this.AddView(Results[i], "End");
@@ -107,6 +113,9 @@ namespace SRPG
 		{
 			for (int i = 0; i < BattleViews.Length; i++)
 				this.Show(BattleViews[i], false);
+			// A continue goes on without the lose banner.
+			for (int i = 0; i < Banners.Length; i++)
+				this.Show(Banners[i], false);
 			this.VirtualStick.Visible = false;
 		}
 

@@ -357,7 +357,7 @@ namespace SRPG
 								{
 									// An out-of-range target is reported, but the battle is still
 									// entered.
-									var map = self.Battle.CreateSelectGridMap(mUnit, x, y, skill);
+									var map = self.Battle.CreateSelectGridMap(mUnit, mUnit.x, mUnit.y, skill);
 									if (!map.get(x, y))
 									{
 										self.SendCheat(CHEAT_TYPE.RANGE, Owner.PlayerIndex);

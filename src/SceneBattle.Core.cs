@@ -115,6 +115,8 @@ namespace SRPG
 			// No battle start request exists: the battle's id is made here, for the server to tell battles apart.
 			this.mBattle.Load(GlobalVars.SelectedQuestID, gm.MasterParam, gm.Player, GlobalVars.SelectedSupport, System.DateTime.UtcNow.Ticks, 0);
 			this.mCurrentQuest = this.mBattle.GetQuest();
+			// The arena's result is the server's own: nothing is submitted, so the result view never waits for it.
+			this.mQuestResultSent = this.IsPlayingArenaQuest;
 			this.InitMultiPlay();
 			this.mStartQuestState = (QuestStates)PlayerPrefs.GetInt(this.QuestStateKey, (int)QuestStates.New);
 			this.CreateUI();
@@ -188,6 +190,17 @@ namespace SRPG
 		private void CloseBattleUI()
 		{
 			this.mBattleUI.OnQuestEnd();
+		}
+
+		// A player unit that a continue revives is back on the map; its controller went with its death.
+		private void AddUnitController(Unit unit)
+		{
+			TacticsUnitController controller = new GameObject(unit.UnitName).AddComponent<TacticsUnitController>();
+			controller.SetupUnit(unit);
+			controller.InitHPGauge(this.OverlayCanvas, this.GetGaugeTemplateFor(unit));
+			controller.transform.parent = this.mTacticsSceneRoot.transform;
+			controller.transform.position = this.CalcGridCenter(unit.x, unit.y);
+			this.mTacticsUnits.Add(controller);
 		}
 
 		// ---- state machine ----

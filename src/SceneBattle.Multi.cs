@@ -7,8 +7,8 @@ namespace SRPG
 {
 	/// <summary>
 	/// The sending side of multiplayer: the local player's inputs for its unit gather in a list
-	/// and go to the room as one INPUT message at the end of the unit's action. Outside a room
-	/// nothing is sent.
+	/// and go to the room as one INPUT message every SEND_TURN_SEC, at an attack and at the end of
+	/// the unit's action. Outside a room nothing is sent.
 	/// </summary>
 	public partial class SceneBattle : Scene
 	{

@@ -163,7 +163,7 @@ namespace SRPG.Tests
 			// A buff that stacks once per kill (up to 3): 2 kills show twice its value.
 			BuffAttachment buff = new BuffAttachment { user = alice, status = new BaseStatus(), CheckTiming = EffectCheckTimings.ActionStart, turn = 2 };
 			buff.Param = new BuffEffectParam { mAppType = EAppType.SelfKillCount, mAppMct = 3 };
-			buff.status.bonus[BattleBonus.ChargeTimeRate] = 10;
+			buff.status.bonus[ParamTypes.ChargeTimeRate] = 10;
 			alice.BuffAttachments.Add(buff);
 			alice.KillCount = 2;
 			Click("Always display unit information");

@@ -34,6 +34,7 @@ namespace SRPG.Tests
 			Room.Close();
 			EngineHost.Log = delegate (LogType type, string message) { this.mLog.Add(message); };
 			Network.Mode = Network.EConnectMode.Offline;
+			GlobalVars.SelectedSupport.Set(null);
 			for (int id = 1; id <= 2; id++)
 			{
 				Room.Player player = Room.Join(id, id == localID);
