@@ -53,7 +53,11 @@ namespace SRPG.Tests
 		private static string Url()
 		{
 			Network.Mode = Network.EConnectMode.Online;
-			return Network.SiteHost = "http://127.0.0.1:" + new System.Random().Next(20000, 40000) + "/";
+			System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			return Network.SiteHost = "http://127.0.0.1:" + port + "/";
 		}
 
 		// A server that answers the first continue with answer, later ones with a new battle 7,
@@ -279,7 +283,8 @@ namespace SRPG.Tests
 			if (end == "State_MapCommand")
 			{
 				Assert.Equal(coins == 0 ? 10 : 20, player.Coin);
-				Assert.Equal(how.StartsWith("{") ? 7L : this.Battle.BtlID, this.Battle.BtlID);
+				// Only the server's answer after the retry names another battle.
+				Assert.Equal(how == "{\"stat\":1}", this.Battle.BtlID == 7);
 				foreach (Unit unit in this.Battle.Player)
 					Assert.Contains(TacticsUnitController.Instances, c => c.Unit == unit && !unit.IsDead);
 				Assert.Null(GameObject.Find("QuestLose"));
