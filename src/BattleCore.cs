@@ -583,7 +583,6 @@ namespace SRPG
 			if (command == EBattleCommand.Item)
 			{
 				skill = new SkillData(this.mMaster.GetSkill(this.mMaster.GetItem(item.iname).skill));
-				item.num--;
 			}
 			else if (command == EBattleCommand.Attack && skill == null)
 			{

@@ -1,6 +1,5 @@
 namespace SRPG
 {
-	[System.Flags]
 	public enum CriticalSections
 	{
 		SceneChange = 1,

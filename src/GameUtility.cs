@@ -43,17 +43,12 @@ namespace SRPG
 			get { return mFader != null && mFader.Remaining > 0f; }
 		}
 
-		public static void FadeOut(float time)
-		{
-			Fade(time);
-		}
-
 		public static void FadeIn(float time)
 		{
-			Fade(time);
+			FadeOut(time);
 		}
 
-		private static void Fade(float time)
+		public static void FadeOut(float time)
 		{
 			if (mFader == null)
 			{

@@ -3,8 +3,6 @@ namespace SRPG
 	public class ItemData
 	{
 		public string iname;
-		public string name;
-		public int num;
 		public string skill;
 	}
 }

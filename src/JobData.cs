@@ -5,7 +5,6 @@ namespace SRPG
 	public class JobData
 	{
 		public string iname;
-		public string name;
 		public string atkskill;
 		public int avoid;
 		public List<string> abilities = new List<string>();

@@ -64,7 +64,6 @@ namespace SRPG
 				param.playerID = p.ID;
 				param.playerIndex = Convert.ToInt32(Get(p.Properties, "playerIndex"));
 				param.FUID = (string)Get(p.Properties, "FUID");
-				param.start = true;
 				mPlayersStarted.Add(param);
 			}
 			return mPlayersStarted;

@@ -4,10 +4,8 @@ namespace SRPG
 
 	public class PlayerData
 	{
-		public string Name;
 		public int Coin;
 		public long TutorialFlags;
-		public int ChallengeMultiNum;
 		public List<string> Party = new List<string>();
 		public List<SupportData> Supports = new List<SupportData>();
 		public List<ItemData> Inventory = new List<ItemData>();
@@ -20,7 +18,6 @@ namespace SRPG
 
 		public void IncrementChallengeMultiNum()
 		{
-			this.ChallengeMultiNum++;
 		}
 
 		public ItemData FindInventoryByItemID(string iname)

@@ -5,7 +5,6 @@ namespace SRPG
 	public class QuestParam
 	{
 		public string iname;
-		public string name;
 		public QuestTypes type;
 		public string ChapterID;
 		public string event_clear;

@@ -18,7 +18,6 @@ namespace SRPG
 
 		public ExitRequests ExitRequest;
 		public QuestEndEvent OnQuestEnd = delegate { };
-		public MoveInputMethods MoveInputMethod;
 
 		private BattleCore mBattle;
 		private QuestParam mCurrentQuest;
@@ -90,12 +89,6 @@ namespace SRPG
 		public string StateName
 		{
 			get { return this.mState != null ? this.mState.GetType().Name : null; }
-		}
-
-		// The signal GotoState_WaitSignal waits for: an event script or a gauge still playing.
-		private bool IsPendingSignal
-		{
-			get { return (this.mEventSequence != null && this.mEventSequence.IsPlaying) || this.IsHPGaugeChanging; }
 		}
 
 		private string QuestStateKey
@@ -230,9 +223,10 @@ namespace SRPG
 
 		private class State_WaitSignal<T> : State<SceneBattle> where T : State<SceneBattle>, new()
 		{
+			// The signal: an event script or a gauge still playing.
 			public override void Update(SceneBattle self)
 			{
-				if (!self.IsPendingSignal)
+				if ((self.mEventSequence == null || !self.mEventSequence.IsPlaying) && !self.IsHPGaugeChanging)
 				{
 					self.GotoState<T>();
 				}
@@ -265,7 +259,7 @@ namespace SRPG
 					State_MapCommand command = this.mState as State_MapCommand;
 					if (command != null)
 					{
-						command.OnCommand(this, button);
+						command.OnCommand(button);
 					}
 					break;
 			}
@@ -328,18 +322,6 @@ namespace SRPG
 			this.mBattle.Logs.Dequeue();
 		}
 
-		private MoveInput CreateMoveInput()
-		{
-			// The stick input also moves by tap; ClickAndGo only hides the stick.
-			if (this.MoveInputMethod == MoveInputMethods.ClickAndGo)
-			{
-				this.mBattleUI.VirtualStick.Visible = false;
-			}
-			MoveInput input = new VirtualStickInput();
-			input.SceneOwner = this;
-			return input;
-		}
-
 		/// <summary>
 		/// Moves the current unit in the battle to the cell its controller stands on. Where the
 		/// unit may not stop, the controller goes back to the unit's cell and false is returned.
@@ -351,18 +333,14 @@ namespace SRPG
 			TacticsUnitController controller = this.FindUnitController(unit);
 			IntVector2 cell = this.CalcCoord(controller.CenterPosition);
 			GridMap<int> access = this.CreateCurrentAccessMap();
-			if (!access.isValid(cell.x, cell.y) || access.get(cell.x, cell.y) < 0)
-			{
-				if (!check)
-				{
-					controller.CancelAction();
-					controller.transform.position = this.CalcGridCenter(unit.x, unit.y);
-				}
-				return false;
-			}
+			bool ok = access.isValid(cell.x, cell.y) && access.get(cell.x, cell.y) >= 0;
 			if (check)
 			{
-				return true;
+				return ok;
+			}
+			if (!ok)
+			{
+				cell = new IntVector2(unit.x, unit.y);
 			}
 			controller.CancelAction();
 			controller.transform.position = this.CalcGridCenter(cell.x, cell.y);
@@ -371,7 +349,7 @@ namespace SRPG
 				this.mBattle.Move(unit, cell.x, cell.y, controller.CalcUnitDirectionFromRotation());
 				this.SendInputMoveEnd(unit, false);
 			}
-			return true;
+			return ok;
 		}
 
 		private void GotoSelectTarget(SkillData skill, SelectTargetCallback cancel, SelectTargetPositionWithSkill accept, Unit defaultTarget, bool allowTargetChange)
@@ -380,8 +358,6 @@ namespace SRPG
 			this.mTargetSelectorParam.Skill = skill;
 			this.mTargetSelectorParam.OnCancel = cancel;
 			this.mTargetSelectorParam.OnAccept = accept;
-			this.mTargetSelectorParam.DefaultTarget = defaultTarget;
-			this.mTargetSelectorParam.AllowTargetChange = allowTargetChange;
 			this.GotoState<State_SelectTargetV2>();
 		}
 
@@ -413,11 +389,12 @@ namespace SRPG
 		{
 			this.mUnitStartCount++;
 			this.mUnitStartCountTotal++;
+			this.mUnitTime = 0f;
 			TacticsUnitController controller = this.FindUnitController(unit);
 			if (controller != null)
 			{
 				// A jump caster stays off the map until its skill lands.
-				controller.SetVisible(unit.CastSkill == null || unit.CastSkill.CastType != ECastTypes.Jump);
+				controller.SetVisible(!IsJumping(unit));
 				this.InterpCameraTarget(controller);
 			}
 			this.SetMoveCamera();

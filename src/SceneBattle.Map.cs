@@ -29,9 +29,8 @@ namespace SRPG
 		private float mCameraDistanceTime = CameraInterpTime;
 		private Transform mCameraOffset;
 		private bool mUpdateCameraPosition;
-		private bool mAllowCameraTranslation = true;
+		private bool mAllowCameraTranslation;
 		private bool mDisplayBlockedGridMarker;
-		private float[] mGridHeights;
 		private GameObject mUnitCursor;
 		private GameObject mBlockedGridMarker;
 		private Unit mCursorUnit;
@@ -109,17 +108,9 @@ namespace SRPG
 
 		// ---- grid ----
 
+		// The heights are read from the map's cells.
 		private void CalcGridHeights()
 		{
-			BattleMap map = this.mBattle.CurrentMap;
-			this.mGridHeights = new float[map.Width * map.Height];
-			for (int y = 0; y < map.Height; y++)
-			{
-				for (int x = 0; x < map.Width; x++)
-				{
-					this.mGridHeights[x + y * map.Width] = map[x, y].height;
-				}
-			}
 		}
 
 		public Vector3 CalcGridCenter(Grid grid)
@@ -129,9 +120,8 @@ namespace SRPG
 
 		public Vector3 CalcGridCenter(int x, int y)
 		{
-			BattleMap map = this.mBattle.CurrentMap;
-			float height = (map[x, y] != null) ? this.mGridHeights[x + y * map.Width] : 0f;
-			return new Vector3(x + 0.5f, height, y + 0.5f);
+			Grid grid = this.mBattle.CurrentMap[x, y];
+			return new Vector3(x + 0.5f, grid != null ? grid.height : 0f, y + 0.5f);
 		}
 
 		public IntVector2 CalcCoord(Vector3 position)
@@ -265,7 +255,7 @@ namespace SRPG
 			bool any = false;
 			foreach (Unit unit in this.mBattle.Units)
 			{
-				if (unit.CastSkill == null || (unit.CastSkill.CastType == ECastTypes.Jump) != jump)
+				if (unit.CastSkill == null || IsJumping(unit) != jump)
 				{
 					continue;
 				}
@@ -292,6 +282,12 @@ namespace SRPG
 		}
 
 		// ---- units, markers, gauges and popups ----
+
+		// A jump caster is off the map until its skill lands.
+		private static bool IsJumping(Unit unit)
+		{
+			return unit.CastSkill != null && unit.CastSkill.CastType == ECastTypes.Jump;
+		}
 
 		private TacticsUnitController FindUnitController(Unit unit)
 		{
@@ -323,7 +319,7 @@ namespace SRPG
 
 		private void UpdateMarkers()
 		{
-			if (this.mBattle == null || this.mBattle.CurrentUnit == null)
+			if (this.mBattle.CurrentUnit == null)
 			{
 				return;
 			}

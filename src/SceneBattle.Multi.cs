@@ -18,7 +18,6 @@ namespace SRPG
 		private int mSendSequence;
 		private List<MultiPlayRecvData> mRecvContinue = new List<MultiPlayRecvData>();
 		private List<MultiPlayRecvData> mRecvBattle = new List<MultiPlayRecvData>();
-		private List<MultiPlayRecvData> mRecvCheck = new List<MultiPlayRecvData>();
 
 		/// <summary>One multiplayer command (see EMultiPlayCommand) with its arguments.</summary>
 		public class MultiPlayInput
@@ -198,7 +197,6 @@ namespace SRPG
 
 		private void ResetCheckData()
 		{
-			this.mRecvCheck.Clear();
 		}
 
 		private void CleanUpMultiPlay()
@@ -206,7 +204,6 @@ namespace SRPG
 			this.mSendList.Clear();
 			this.mRecvContinue.Clear();
 			this.mRecvBattle.Clear();
-			this.mRecvCheck.Clear();
 			this.mMultiPlayerUnits.Clear();
 		}
 	}

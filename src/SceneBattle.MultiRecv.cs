@@ -19,7 +19,6 @@ namespace SRPG
 		private List<MultiPlayerUnit> mMultiPlayerUnits = new List<MultiPlayerUnit>();
 		private float mSendTime;
 		private float mUnitTime;
-		private int mUnitTimeStart;
 		private string mLastMultiPlayLog;
 		private bool mJoinedRoom;
 
@@ -129,11 +128,6 @@ namespace SRPG
 		private void UpdateUnitTimeLimit(MyPhoton photon)
 		{
 			Unit unit = this.mBattle.CurrentUnit;
-			if (this.mUnitTimeStart != this.mUnitStartCountTotal)
-			{
-				this.mUnitTimeStart = this.mUnitStartCountTotal;
-				this.mUnitTime = 0f;
-			}
 			if (unit == null || unit.OwnerPlayerIndex != photon.MyPlayerIndex || !(this.IsInState<State_MapCommand>() || this.IsInState<State_SelectSkillV2>()
 				|| this.IsInState<State_SelectTargetV2>() || this.IsInState<State_SelectGridEventV2>() || this.IsInState<State_InputDirection>()))
 			{
@@ -162,7 +156,7 @@ namespace SRPG
 					this.mRecvContinue.Add(data);
 					break;
 				case EMultiPlayRecvDataHeader.CHECK:
-					this.mRecvCheck.Add(data);
+					// Nothing compares the checks.
 					break;
 				case EMultiPlayRecvDataHeader.CHEAT_MOVE:
 				case EMultiPlayRecvDataHeader.CHEAT_MP:
@@ -220,8 +214,7 @@ namespace SRPG
 		{
 			foreach (TacticsUnitController controller in this.mTacticsUnits)
 			{
-				Unit unit = controller.Unit;
-				if (!unit.IsDead && (unit.CastSkill == null || unit.CastSkill.CastType != ECastTypes.Jump))
+				if (!controller.Unit.IsDead && !IsJumping(controller.Unit))
 				{
 					controller.SetVisible(true);
 					controller.ResetHPGauge();

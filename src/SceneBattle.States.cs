@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace SRPG
@@ -62,10 +61,10 @@ namespace SRPG
 				// The gauges show the attack previews; a tap on a target's gauge attacks it.
 				foreach (TacticsUnitController controller in self.mTacticsUnits)
 				{
-					Unit unit = controller.Unit;
-					controller.ShowHPGauge(!unit.IsDead && (unit.CastSkill == null || unit.CastSkill.CastType != ECastTypes.Jump));
+					controller.ShowHPGauge(!controller.Unit.IsDead && !IsJumping(controller.Unit));
 				}
-				this.mMoveInput = self.CreateMoveInput();
+				this.mMoveInput = new VirtualStickInput();
+				this.mMoveInput.SceneOwner = self;
 				this.mMoveInput.Start();
 			}
 
@@ -117,7 +116,7 @@ namespace SRPG
 				self.HideAllHPGauges();
 			}
 
-			public void OnCommand(SceneBattle self, string command)
+			public void OnCommand(string command)
 			{
 				this.mCommand = command;
 			}

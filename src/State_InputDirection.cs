@@ -11,7 +11,7 @@ namespace SRPG
 		private partial class State_InputDirection : State<SceneBattle>
 		{
 			private DirectionArrow[] mArrows;
-			private int mSelectedDirection = -1;
+			private int mSelectedDirection;
 
 			public override void Begin(SceneBattle self)
 			{

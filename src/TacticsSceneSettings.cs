@@ -12,11 +12,7 @@ namespace SRPG
 		private static List<TacticsSceneSettings> mScenes = new List<TacticsSceneSettings>();
 
 		private GameObject mGridMesh;
-		private int mWidth;
-		private int mHeight;
 		private Dictionary<int, GameObject> mLayers = new Dictionary<int, GameObject>();
-		private Dictionary<int, GridMap<bool>> mLayerGrids = new Dictionary<int, GridMap<bool>>();
-		private Dictionary<int, Color> mLayerColors = new Dictionary<int, Color>();
 
 		private void Awake()
 		{
@@ -42,8 +38,6 @@ namespace SRPG
 
 		public void GenerateGridMesh(int width, int height)
 		{
-			this.mWidth = width;
-			this.mHeight = height;
 			this.mGridMesh = new GameObject("GridMesh");
 			this.mGridMesh.transform.SetParent(this.transform);
 		}
@@ -58,8 +52,6 @@ namespace SRPG
 				obj.transform.SetParent(this.mGridMesh.transform);
 				this.mLayers[layer] = obj;
 			}
-			this.mLayerGrids[layer] = grid;
-			this.mLayerColors[layer] = color;
 			obj.SetActive(true);
 		}
 
@@ -68,7 +60,6 @@ namespace SRPG
 			GameObject obj;
 			if (this.mLayers.TryGetValue(layer, out obj))
 				obj.SetActive(false);
-			this.mLayerGrids.Remove(layer);
 		}
 	}
 }

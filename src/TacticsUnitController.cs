@@ -37,9 +37,6 @@ namespace SRPG
 		private GameObject mHPGauge;
 		private GameObject mOwnerIndex;
 		private GameObject mVersusCursor;
-		private bool mVersusCursorPlaying;
-		private bool mKeepUnitHidden;
-		private EUnitCondition mBadStatus;
 		private bool mIsCurrent;
 
 		private float mHPFrom;
@@ -48,6 +45,8 @@ namespace SRPG
 		private float mHPTime;
 		private HPGaugeModes mHPGaugeMode;
 		private int mHPChangeYosou;
+		private UnityEngine.UI.Text mHPGaugeText;
+		private int mVisibleHPValue;
 
 		private Vector3 mShakeBase;
 		private Vector3 mShakeSide;
@@ -69,7 +68,15 @@ namespace SRPG
 		public Unit Unit { get; private set; }
 		public int TurnCount { get; private set; }
 		public ChargeIcon ChargeIcon { get; private set; }
-		public int VisibleHPValue { get; private set; }
+		public int VisibleHPValue
+		{
+			get { return this.mVisibleHPValue; }
+			private set
+			{
+				this.mVisibleHPValue = value;
+				this.ShowHPGaugeText();
+			}
+		}
 		public bool IsPlayingFieldAction { get; private set; }
 		public Vector2 FieldActionPoint { get; private set; }
 
@@ -85,10 +92,8 @@ namespace SRPG
 
 		public bool KeepUnitHidden
 		{
-			get { return this.mKeepUnitHidden; }
 			set
 			{
-				this.mKeepUnitHidden = value;
 				if (value)
 					this.mModel.SetActive(false);
 			}
@@ -172,6 +177,7 @@ namespace SRPG
 		{
 			this.mHPGauge = CreateScreenObject(canvas, template, this.Unit.UnitName + " HPGauge");
 			this.mHPGauge.SetActive(false);
+			this.mHPGaugeText = this.mHPGauge.AddComponent<UnityEngine.UI.Text>();
 			this.ResetHPGauge();
 		}
 
@@ -185,8 +191,8 @@ namespace SRPG
 		/// <summary>Shows the unit's current HP at once.</summary>
 		public void ResetHPGauge()
 		{
-			this.VisibleHPValue = (int)this.Unit.CurrentStatus.param.hp;
-			this.mHPChangeYosou = this.VisibleHPValue;
+			this.mHPChangeYosou = (int)this.Unit.CurrentStatus.param.hp;
+			this.VisibleHPValue = this.mHPChangeYosou;
 			this.mHPTime = this.mHPDuration = 0f;
 		}
 
@@ -204,12 +210,21 @@ namespace SRPG
 		public void SetHPGaugeMode(HPGaugeModes mode, SkillData skill, Unit attacker)
 		{
 			this.mHPGaugeMode = mode;
+			this.ShowHPGaugeText();
 		}
 
 		/// <summary>The HP the gauge previews (after a predicted attack).</summary>
 		public void SetHPChangeYosou(int value)
 		{
 			this.mHPChangeYosou = value;
+			this.ShowHPGaugeText();
+		}
+
+		// The gauge shows the HP, and in attack mode the HP the attack would leave.
+		private void ShowHPGaugeText()
+		{
+			if (this.mHPGaugeText != null)
+				this.mHPGaugeText.text = this.mHPGaugeMode == HPGaugeModes.Attack ? this.mVisibleHPValue + " > " + this.mHPChangeYosou : this.mVisibleHPValue.ToString();
 		}
 
 		private void UpdateHPGauge()
@@ -409,14 +424,14 @@ namespace SRPG
 
 		public void UpdateBadStatus()
 		{
-			this.mBadStatus = (EUnitCondition)0;
+			EUnitCondition badStatus = (EUnitCondition)0;
 			foreach (EUnitCondition condition in Enum.GetValues(typeof(EUnitCondition)))
 			{
 				if (this.Unit.IsUnitCondition(condition))
-					this.mBadStatus |= condition;
+					badStatus |= condition;
 			}
-			this.mBadStatusIcon.name = "BadStatus " + this.mBadStatus;
-			this.mBadStatusIcon.SetActive(this.mBadStatus != (EUnitCondition)0);
+			this.mBadStatusIcon.name = "BadStatus " + badStatus;
+			this.mBadStatusIcon.SetActive(badStatus != (EUnitCondition)0);
 		}
 
 		public void CreateOwnerIndexUI(Canvas canvas, GameObject template, JSON_MyPhotonPlayerParam owner)
@@ -445,7 +460,6 @@ namespace SRPG
 
 		public void PlayVersusCursor(bool play)
 		{
-			this.mVersusCursorPlaying = play;
 		}
 
 		public void HideCursor(bool immediate)

@@ -38,7 +38,7 @@ namespace SRPG
 				this.mPressed = true;
 				this.mStart = pointer;
 				this.mDragging = false;
-				this.mIgnore = SRPG_TouchInputModule.IsLocked;
+				this.mIgnore = false;
 			}
 			if (!this.mPressed)
 				return;
