@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SRPG;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace SRPG.Tests
@@ -9,27 +8,23 @@ namespace SRPG.Tests
 	// The debug overlay (opened by the battle UI's Debug button) and the unit inspector, driven
 	// through their IMGUI controls as a user clicks them.
 	[Collection("Engine")]
-	public class DebugMenuTests
+	public class DebugMenuTests : BattleTest
 	{
 		private const float Dt = 1f / 30f;
 
-		private static SceneBattle Start(string quest)
+		// At most 300 frames in all to the first command, then the debug overlay is opened.
+		private SceneBattle Start(string quest)
 		{
 			EngineHost.Reset();
-			GlobalVars.SelectedQuestID = quest;
-			SceneManager.LoadScene("Battle");
-			for (int i = 0; i < 300 && (SceneBattle.Instance == null || SceneBattle.Instance.StateName != "State_MapCommand"); i++)
-			{
-				EngineHost.RunFrame(Dt);
-			}
-			Assert.Equal("State_MapCommand", SceneBattle.Instance.StateName);
+			this.Load(quest);
+			this.RunUntil("State_MapCommand", 299);
 			Assert.True(EngineHost.ClickButton("Debug"));
-			EngineHost.RunFrame(Dt);
-			return SceneBattle.Instance;
+			this.Run(1);
+			return this.mScene;
 		}
 
-		// Clicks in one pass; the next pass shows the result.
-		private static void Click(string text)
+		// Clicks an IMGUI control in one pass (not a button as the base Click); the next pass shows the result.
+		private static new void Click(string text)
 		{
 			EngineHost.QueueGUIClick(text);
 			EngineHost.RunFrames(2, Dt);
@@ -48,7 +43,7 @@ namespace SRPG.Tests
 		[Fact]
 		public void WholeTab_TogglesJewelsAndPinnedDisplays()
 		{
-			SceneBattle scene = Start("QE_ST_0001");
+			SceneBattle scene = this.Start("QE_ST_0001");
 			string[] names = { "NPC unit forced operation", "Action skill force flag of", "Force flag of notes skill", "Force flag of avoidance", "Force flag of cooperation", "Force reducing flag of chant", "It notes skill avoidance flag", "The maximum moving force" };
 			System.Func<bool>[] flags = {
 				() => BattleCore.DEBUG_IS_NPC_CONTROL, () => BattleCore.DEBUG_IS_FORCE_ACTION, () => BattleCore.DEBUG_IS_FORCE_REACTION, () => BattleCore.DEBUG_IS_FORCE_AVOID,
@@ -91,7 +86,7 @@ namespace SRPG.Tests
 		[Fact]
 		public void WholeTab_JewelsGreyedOutInMultiplayer()
 		{
-			SceneBattle scene = Start("QE_MP_0001");
+			SceneBattle scene = this.Start("QE_MP_0001");
 			int gems = scene.Battle.CurrentUnit.Gems;
 			Click("+1");
 			Assert.Equal(gems, scene.Battle.CurrentUnit.Gems);
@@ -102,14 +97,14 @@ namespace SRPG.Tests
 		[Fact]
 		public void WholeTab_ForceVictoryAndDefeatReachTheirResult()
 		{
-			SceneBattle scene = Start("QE_ST_0001");
+			SceneBattle scene = this.Start("QE_ST_0001");
 			Click("Force Victory");
 			Assert.Null(Control("Close Up"));
 			EngineHost.RunFrames(30, Dt);
 			Assert.Equal(BattleCore.QuestResult.Win, scene.Battle.GetQuestResult());
 			Assert.Equal("State_ExitQuest", scene.StateName);
 
-			scene = Start("QE_ST_0001");
+			scene = this.Start("QE_ST_0001");
 			Click("Force Defeat");
 			Assert.Null(Control("Close Up"));
 			EngineHost.RunFrames(30, Dt);
@@ -124,7 +119,7 @@ namespace SRPG.Tests
 		[Fact]
 		public void UnitTab_AbilitySwapConditionsAndDie()
 		{
-			SceneBattle scene = Start("QE_ST_0001");
+			SceneBattle scene = this.Start("QE_ST_0001");
 			List<Unit> units = scene.Battle.Units;
 			units[4].UnitType = EUnitType.Treasure;
 			units[5].IsDestructable = true;
@@ -157,7 +152,7 @@ namespace SRPG.Tests
 		[Fact]
 		public void Inspector_StatusAbilitiesConditionsJewelsAndStepping()
 		{
-			SceneBattle scene = Start("QE_ST_0001");
+			SceneBattle scene = this.Start("QE_ST_0001");
 			List<Unit> units = scene.Battle.Units;
 			Unit alice = units[0];
 			// A buff that stacks once per kill (up to 3): 2 kills show twice its value.

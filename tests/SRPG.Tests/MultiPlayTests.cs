@@ -1,11 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.Json;
 using Photon;
 using SRPG;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace SRPG.Tests
@@ -13,18 +11,14 @@ namespace SRPG.Tests
 	// The multi quest in a room of two: player 1 (index 1) joined first and is the room owner.
 	// The party goes round the players by index, so Carl, who acts first, belongs to player 1.
 	[Collection("Engine")]
-	public class MultiPlayTests : IDisposable
+	public class MultiPlayTests : BattleTest
 	{
 		private const int INPUT = 1, CONTINUE = 4, CHEAT_MOVE = 14;
 		private const int MOVE_START = 1, GRID_XY = 3, MOVE_END = 4, ENTRY_BATTLE = 6, ROUTE_POINT = 12;
 
-		private readonly Action<LogType, string> mOldLog = EngineHost.Log;
-		private readonly List<string> mLog = new List<string>();
-		private SceneBattle mScene;
-
-		public void Dispose()
+		public override void Dispose()
 		{
-			EngineHost.Log = this.mOldLog;
+			base.Dispose();
 			Room.Close();
 		}
 
@@ -32,8 +26,6 @@ namespace SRPG.Tests
 		{
 			EngineHost.Reset();
 			Room.Close();
-			EngineHost.Log = delegate (LogType type, string message) { this.mLog.Add(message); };
-			Network.Mode = Network.EConnectMode.Offline;
 			GlobalVars.SelectedSupport.Set(null);
 			for (int id = 1; id <= 2; id++)
 			{
@@ -41,23 +33,8 @@ namespace SRPG.Tests
 				player.Properties["playerIndex"] = id;
 				player.Properties["start"] = true;
 			}
-			GlobalVars.SelectedQuestID = "QE_MP_0001";
-			SceneManager.LoadScene("Battle");
-			EngineHost.RunFrames(1, 1f / 30f);
-			this.mScene = SceneBattle.Instance;
-			this.RunUntil(state);
-		}
-
-		private void RunUntil(string state)
-		{
-			for (int i = 0; i < 600 && this.mScene.StateName != state; i++)
-				EngineHost.RunFrames(1, 1f / 30f);
-			Assert.Equal(state, this.mScene.StateName);
-		}
-
-		private Unit Unit(string name)
-		{
-			return this.mScene.Battle.AllUnits.Find(u => u.UnitName == name);
+			this.Load("QE_MP_0001");
+			this.RunUntil(state, 600);
 		}
 
 		// Player 1 sends an input message for Carl with these commands on these cells.
@@ -95,7 +72,7 @@ namespace SRPG.Tests
 			this.SendInput(new int[] { MOVE_START, ROUTE_POINT, GRID_XY, MOVE_END, ENTRY_BATTLE }, new int[] { 0, 0, 3, 3, 4 }, new int[] { 2, 2, 2, 2, 2 },
 				",\"d\":[0,0,0,0," + (int)EBattleCommand.Attack + "],\"x\":[0," + JsonSerializer.Serialize(to.x) + ",0,0,0],\"z\":[0," + JsonSerializer.Serialize(to.z) + ",0,0,0],\"s\":[null,null,null,null,\"" + skill + "\"]");
 			for (int i = 0; i < 300 && !carl.IsActed; i++)
-				EngineHost.RunFrames(1, 1f / 30f);
+				this.Run(1);
 
 			Assert.Equal(3, carl.x);
 			Assert.Equal(2, carl.y);
@@ -111,7 +88,7 @@ namespace SRPG.Tests
 		{
 			this.Start(2, "State_MapCommandMultiPlay");
 			this.SendInput(new int[] { GRID_XY, MOVE_END }, new int[] { 4, 4 }, new int[] { 4, 4 }, "");
-			EngineHost.RunFrames(30, 1f / 30f);
+			this.Run(30);
 
 			Assert.Equal(4, this.Unit("Carl").y);
 			JsonElement cheat = Assert.Single(this.Sent(CHEAT_MOVE));
@@ -123,7 +100,7 @@ namespace SRPG.Tests
 		{
 			this.Start(2, "State_MapCommandMultiPlay");
 			Room.Leave(1);
-			EngineHost.RunFrames(5, 1f / 30f);
+			this.Run(5);
 
 			Assert.Contains("state: State_MapCommandAI", this.mLog);
 			Assert.True(this.Unit("Carl").IsMoved);
@@ -134,7 +111,7 @@ namespace SRPG.Tests
 		{
 			this.Start(2, "State_MapCommandMultiPlay");
 			Room.Leave(2);
-			EngineHost.RunFrames(2, 1f / 30f);
+			this.Run(2);
 
 			Assert.Equal("State_Disconnected", this.mScene.StateName);
 		}
@@ -144,10 +121,10 @@ namespace SRPG.Tests
 		{
 			this.Start(1, "State_MapCommand");
 			this.mScene.DEBUG_LOSE();
-			this.RunUntil("State_MultiPlayContinue");
-			EngineHost.RunFrames(1, 1f / 30f);
+			this.RunUntil("State_MultiPlayContinue", 600);
+			this.Run(1);
 			Assert.True(EngineHost.ClickButton("OK"));
-			EngineHost.RunFrames(1, 1f / 30f);
+			this.Run(1);
 		}
 
 		[Fact]
@@ -158,7 +135,7 @@ namespace SRPG.Tests
 			JsonElement mine = Assert.Single(this.Sent(CONTINUE));
 			Assert.Equal(1, mine.GetProperty("uid").GetInt32());
 			this.SendAs(2, mine.GetRawText());
-			EngineHost.RunFrames(3, 1f / 30f);
+			this.Run(3);
 
 			Assert.NotEqual("State_MultiPlayContinue", this.mScene.StateName);
 			Assert.All(this.mScene.Battle.Player, u => Assert.False(u.IsDead));
@@ -170,7 +147,7 @@ namespace SRPG.Tests
 		{
 			this.LoseAndChooseContinue();
 			this.SendAs(2, Assert.Single(this.Sent(CONTINUE)).GetRawText().Replace("\"uid\":1", "\"uid\":0"));
-			EngineHost.RunFrames(3, 1f / 30f);
+			this.Run(3);
 
 			Assert.Equal("State_MultiPlayContinue", this.mScene.StateName);
 			Assert.Equal(GlobalVars.EMultiPlayContinue.PENDING, GlobalVars.SelectedMultiPlayContinue);
@@ -182,14 +159,14 @@ namespace SRPG.Tests
 		{
 			this.Start(2, "State_MapCommandMultiPlay");
 			this.mScene.DEBUG_LOSE();
-			this.RunUntil("State_MultiPlayContinue");
-			EngineHost.RunFrames(3, 1f / 30f);
+			this.RunUntil("State_MultiPlayContinue", 600);
+			this.Run(3);
 			Assert.Null(GameObject.Find("ConfirmBox"));
 
 			Room.Leave(1);
-			EngineHost.RunFrames(3, 1f / 30f);
+			this.Run(3);
 			Assert.True(EngineHost.ClickButton("OK"));
-			EngineHost.RunFrames(3, 1f / 30f);
+			this.Run(3);
 
 			Assert.Single(this.Sent(CONTINUE));
 			Assert.All(this.mScene.Battle.Player, u => Assert.False(u.IsDead));

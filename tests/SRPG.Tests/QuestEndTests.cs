@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Photon;
 using SRPG;
@@ -15,39 +14,28 @@ namespace SRPG.Tests
 	// The quest's end as the example plays it: win, loss and continue, draw and retreat, the
 	// arena skip, the exit and the restart. Offline unless a test starts a server.
 	[Collection("Engine")]
-	public class QuestEndTests : IDisposable
+	public class QuestEndTests : BattleTest
 	{
-		private readonly Action<LogType, string> mOldLog = EngineHost.Log;
-		private readonly List<string> mLog = new List<string>();
 		private GameServer.ApiServer mServer;
 		private HttpListener mFake;
-		private SceneBattle mScene;
 
 		public QuestEndTests()
 		{
-			EngineHost.Reset();
-			EngineHost.Log = delegate (LogType type, string message) { this.mLog.Add(message); };
-			Network.Mode = Network.EConnectMode.Offline;
 			Room.Close();
 			GlobalVars.SelectedSupport.Set(null);
 			GlobalVars.LastQuestResult.Set(BattleCore.QuestResult.Pending);
 			SoundDevice.Speaker.Played.Clear();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			EngineHost.Log = this.mOldLog;
+			base.Dispose();
 			Network.Mode = Network.EConnectMode.Offline;
 			Room.Close();
 			if (this.mServer != null)
 				this.mServer.Stop();
 			if (this.mFake != null)
 				this.mFake.Close();
-		}
-
-		private BattleCore Battle
-		{
-			get { return this.mScene.Battle; }
 		}
 
 		private static string Url()
@@ -103,62 +91,15 @@ namespace SRPG.Tests
 
 		private void Start(string quest)
 		{
-			GlobalVars.SelectedQuestID = quest;
 			this.mLog.Clear();
-			SceneManager.LoadScene("Battle");
-			this.Run(1);
-			this.mScene = SceneBattle.Instance;
+			this.Load(quest);
 			this.RunUntil(() => ("" + this.mScene.StateName).StartsWith("State_MapCommand"));
-		}
-
-		private void Run(int frames)
-		{
-			for (int i = 0; i < frames; i++)
-			{
-				EngineHost.RunFrame(1f / 30f);
-				if (Network.Mode == Network.EConnectMode.Online)
-					Thread.Sleep(5);
-			}
-		}
-
-		private void RunUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 900 && !done(); i++)
-				this.Run(1);
-			Assert.True(done(), SceneBattle.Instance != null ? SceneBattle.Instance.StateName : SceneManager.GetActiveScene().name);
-		}
-
-		// A state of the scene, or "Home" once the scene that the exit goes to is loaded.
-		private bool Is(string state)
-		{
-			return state == "Home" ? SceneManager.GetActiveScene().name == "Home" : this.mScene.StateName == state;
-		}
-
-		private void RunUntil(string state)
-		{
-			this.RunUntil(() => this.Is(state));
-		}
-
-		private void Click(string button)
-		{
-			Assert.True(EngineHost.ClickButton(button), button);
-			this.Run(20);
 		}
 
 		private void Goto(string state)
 		{
 			Type type = typeof(SceneBattle).GetNestedType(state, System.Reflection.BindingFlags.NonPublic);
 			typeof(SceneBattle).GetMethod("GotoState").MakeGenericMethod(type).Invoke(this.mScene, null);
-		}
-
-		private void EndTurn()
-		{
-			this.Click("EndTurn");
-			Vector2 p = Camera.main.WorldToScreenPoint(GameObject.Find("DirectionArrow_PositiveX").transform.position);
-			EngineHost.SetPointer(p, true);
-			this.Run(1);
-			EngineHost.SetPointer(p, false);
-			this.Run(1);
 		}
 
 		// A goblin dies (its potion is recorded) and the player wins.
@@ -189,7 +130,7 @@ namespace SRPG.Tests
 			// The others end their turns until an enemy acts; the win comes on its turn.
 			while (this.Battle.CurrentUnit.Side == EUnitSide.Player)
 			{
-				this.EndTurn();
+				this.EndTurn(EUnitDirection.PositiveX);
 				this.RunUntil(() => this.Battle.CurrentUnit.Side == EUnitSide.Enemy || this.Is("State_MapCommand"));
 			}
 			this.mScene.DEBUG_WIN();
@@ -260,7 +201,7 @@ namespace SRPG.Tests
 			player.Coin = coins;
 			foreach (Unit unit in this.Battle.Player)
 				this.Battle.ForceDead(unit);
-			this.EndTurn();
+			this.EndTurn(EUnitDirection.PositiveX);
 			this.RunUntil(() => this.mLog.Contains("state: State_PreQuestResult") && !this.mScene.StateName.StartsWith("State_WaitSignal"));
 			Assert.Contains("JIN_0003", SoundDevice.Speaker.Played);
 			if (how != "disabled")

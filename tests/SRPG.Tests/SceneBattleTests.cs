@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using SRPG;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace SRPG.Tests
@@ -10,79 +8,19 @@ namespace SRPG.Tests
 	// The battle scene as the example runs it: the scene "Battle" for the two-map story quest,
 	// driven by frames, taps, stick drags and button clicks. On map 1 Carl acts first, at (0, 2).
 	[Collection("Engine")]
-	public class SceneBattleTests : IDisposable
+	public class SceneBattleTests : BattleTest
 	{
-		private readonly Action<LogType, string> mOldLog = EngineHost.Log;
-		private readonly List<string> mLog = new List<string>();
-		private SceneBattle mScene;
-
 		public SceneBattleTests()
 		{
-			EngineHost.Reset();
-			EngineHost.Log = delegate (LogType type, string message) { this.mLog.Add(message); };
-			Network.Mode = Network.EConnectMode.Offline;
-			GlobalVars.SelectedQuestID = "QE_ST_0001";
-			SceneManager.LoadScene("Battle");
-			this.Run(1);
-			this.mScene = SceneBattle.Instance;
+			this.Load("QE_ST_0001");
 			this.RunUntil("State_MapCommand");
 		}
 
-		public void Dispose()
+		// Each wait here lets the scene settle for 20 frames more.
+		protected override void RunUntil(string state)
 		{
-			EngineHost.Log = this.mOldLog;
-		}
-
-		private BattleCore Battle
-		{
-			get { return this.mScene.Battle; }
-		}
-
-		private void Run(int frames)
-		{
-			EngineHost.RunFrames(frames, 1f / 30f);
-		}
-
-		private void RunUntil(string state)
-		{
-			for (int i = 0; i < 900 && this.mScene.StateName != state; i++)
-				this.Run(1);
-			Assert.Equal(state, this.mScene.StateName);
+			base.RunUntil(state);
 			this.Run(20);
-		}
-
-		private Unit Unit(string name)
-		{
-			return this.Battle.Units.Find(u => u.UnitName == name && !u.IsDead);
-		}
-
-		private TacticsUnitController Controller(Unit unit)
-		{
-			return TacticsUnitController.Instances.Find(c => c.Unit == unit);
-		}
-
-		private IntVector2 Cell(Unit unit)
-		{
-			return this.mScene.CalcCoord(this.Controller(unit).transform.position);
-		}
-
-		private void Drag(Vector2 from, Vector2 to, int frames)
-		{
-			EngineHost.SetPointer(from, true);
-			this.Run(1);
-			for (int i = 1; i <= frames; i++)
-			{
-				EngineHost.SetPointer(Vector2.Lerp(from, to, (float)i / frames), true);
-				this.Run(1);
-			}
-			EngineHost.SetPointer(to, false);
-			this.Run(1);
-		}
-
-		private void Tap(Vector3 world)
-		{
-			Vector2 p = Camera.main.WorldToScreenPoint(world);
-			this.Drag(p, p, 0);
 		}
 
 		private void TapCell(int x, int y)
@@ -91,24 +29,12 @@ namespace SRPG.Tests
 			this.Run(40);
 		}
 
-		private void Click(string button)
-		{
-			Assert.True(EngineHost.ClickButton(button), button);
-			this.Run(20);
-		}
-
 		// Puts a unit on a cell, in the battle and on the map.
 		private void Place(Unit unit, int x, int y)
 		{
 			this.Battle.Move(unit, x, y, EUnitDirection.NegativeX);
 			unit.IsMoved = false;
 			this.Controller(unit).transform.position = this.mScene.CalcGridCenter(x, y);
-		}
-
-		private void EndTurn(EUnitDirection dir)
-		{
-			this.Click("EndTurn");
-			this.Tap(GameObject.Find("DirectionArrow_" + dir).transform.position);
 		}
 
 		[Fact]
