@@ -384,7 +384,12 @@ namespace SRPG
 
 		private void PopupDamageNumber(Vector3 position, int damage)
 		{
-			Debug.Log(damage >= 0 ? "popup: damage " + damage + " at " + position : "popup: heal " + -damage + " at " + position);
+			if (damage < 0)
+			{
+				this.PopupHpHealNumber(position, -damage);
+				return;
+			}
+			Debug.Log("popup: damage " + damage + " at " + position);
 		}
 
 		private void PopupDamageDsgNumber(Vector3 position, int damage, SkillDmgDispType type)
