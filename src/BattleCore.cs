@@ -658,6 +658,27 @@ namespace SRPG
 			}
 		}
 
+		// The arena skip: from the current unit on every unit acts on its own up to the map end, whose log alone is kept.
+		public void ArenaSkip()
+		{
+			while (!this.mMapEnded)
+			{
+				this.Logs.Clear();
+				if (!this.CurrentUnit.IsActed)
+				{
+					this.ExecuteAI();
+				}
+				if (!this.mMapEnded)
+				{
+					this.UnitEnd();
+				}
+			}
+			while (!(this.Logs.Peek is LogMapEnd))
+			{
+				this.Logs.Dequeue();
+			}
+		}
+
 		public enum QuestResult
 		{
 			Pending,

@@ -7,6 +7,7 @@ namespace SRPG
 	/// The battle's views, built as plain objects with buttons. A click closes the button's view
 	/// and raises OnButton with the button's name, which the scene turns into its transitions.
 	/// Skill and EndTurn in the command menu also open the skill window and the direction view.
+	/// An arena quest has a Skip button.
 	/// </summary>
 	public class BattleUI : MonoBehaviour
 	{
@@ -50,6 +51,8 @@ namespace SRPG
 			this.VirtualStick = stick.AddComponent<VirtualStick2>();
 			this.VirtualStick.Visible = false;
 			UIUtility.CreateButton(this.transform, "Debug", delegate { new GameObject("BattleDebugMenu").AddComponent<BattleDebugMenu>(); });
+			if (SceneBattle.Instance.IsPlayingArenaQuest)
+				UIUtility.CreateButton(this.transform, "Skip", delegate { this.OnButton("Skip"); });
 		}
 
 		private GameObject AddView(string name, params string[] buttons)

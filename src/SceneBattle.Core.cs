@@ -234,7 +234,8 @@ namespace SRPG
 		}
 
 		// The battle UI's buttons: OK and Back (Cancel) go forward and back, Decide decides, End
-		// and Restart answer the result view; the rest are map commands.
+		// and Restart answer the result view, Skip asks for the arena's skip (taken at the next
+		// command, at once in the player's); the rest are map commands.
 		private void OnUIButton(string button)
 		{
 			switch (button)
@@ -254,6 +255,13 @@ namespace SRPG
 					break;
 				case "Restart":
 					this.ExitRequest = ExitRequests.Restart;
+					break;
+				case "Skip":
+					this.mBattle.IsArenaSkip = true;
+					if (this.IsInState<State_MapCommand>())
+					{
+						this.GotoMapCommand();
+					}
 					break;
 				default:
 					State_MapCommand command = this.mState as State_MapCommand;
@@ -282,12 +290,17 @@ namespace SRPG
 
 		/// <summary>
 		/// The current unit's command: the player's menu, another player's replay in multiplayer,
-		/// or the auto unit's action.
+		/// or the auto unit's action; after the arena's skip the battle decides itself.
 		/// </summary>
 		private void GotoMapCommand()
 		{
 			Unit unit = this.mBattle.CurrentUnit;
-			if (this.mBattle.IsUnitAuto(unit))
+			if (this.mBattle.IsArenaSkip)
+			{
+				this.mBattle.ArenaSkip();
+				this.GotoState<State_WaitForLog>();
+			}
+			else if (this.mBattle.IsUnitAuto(unit))
 			{
 				this.GotoState<State_MapCommandAI>();
 			}
@@ -535,6 +548,10 @@ namespace SRPG
 				else if (log is LogCast)
 				{
 					self.GotoState<State_PrepareCast>();
+				}
+				else if (log is LogMapEnd && self.mBattle.IsArenaSkip)
+				{
+					self.GotoState<State_ArenaSkipWait>();
 				}
 				else if (log is LogMapEnd)
 				{

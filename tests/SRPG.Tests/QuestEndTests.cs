@@ -257,13 +257,17 @@ namespace SRPG.Tests
 		[Theory]
 		[InlineData(BattleCore.QuestResult.Win, "ArenaWin", "VO_UN_ALICE_battle_0029")]
 		[InlineData(BattleCore.QuestResult.Lose, "ArenaLose", "VO_UN_ALICE_battle_0028")]
-		public void ArenaSkip_WaitsThenTheResultWithTheLeadersVoiceAndNothingSaved(BattleCore.QuestResult result, string view, string voice)
+		public void ArenaSkip_TheBattleDecidesItselfUnseenThenTheResultWithTheLeadersVoiceAndNothingSaved(BattleCore.QuestResult result, string view, string voice)
 		{
 			this.Start("QE_AR_0001");
 			this.mScene.CurrentQuest.Silent = false;
-			this.Battle.IsArenaSkip = true;
-			this.Battle.SetQuestResult(result);
-			this.Goto("State_ArenaSkipWait");
+			if (result == BattleCore.QuestResult.Lose)
+				this.Battle.Player.ForEach(u => u.CurrentStatus.param.atk = 0);
+			this.mLog.Clear();
+			this.Click("Skip");
+			Assert.Equal(result, this.Battle.GetQuestResult());
+			Assert.Contains("state: State_ArenaSkipWait", this.mLog);
+			Assert.DoesNotContain(this.mLog, m => m.StartsWith("unit start"));
 			this.RunUntil(() => this.mLog.Contains("view shown: Result_Arena"));
 			Assert.Contains("view shown: " + view, this.mLog);
 			Assert.Equal(new string[] { voice }, SoundDevice.Speaker.Played.FindAll(s => s.StartsWith("VO_")));
