@@ -74,6 +74,7 @@ namespace SRPG
 				{
 					DebugUtility.LogWarning("[PUN] disconnected");
 					this.GotoState<State_Disconnected>();
+					UIUtility.ConfirmBox(LocalizedText.Get("sys.DISCONNECTED"), null, this.OnDisconnectedOK, this.OnDisconnectedOK, null, false, -1);
 				}
 				return;
 			}
@@ -142,6 +143,14 @@ namespace SRPG
 			this.SendInput(EMultiPlayCommand.UNIT_TIME_LIMIT, unit.x, unit.y, (int)unit.Direction);
 			this.SendInputFlush();
 			this.GotoState<State_MapCommandMultiPlay>();
+		}
+
+		// The lost connection's box: the quest ends as a retreat and exits, the disconnect now expected.
+		private void OnDisconnectedOK(GameObject dialog)
+		{
+			this.mExecDisconnected = true;
+			this.mBattle.SetQuestResult(BattleCore.QuestResult.Retreat);
+			this.GotoState<State_ExitQuest>();
 		}
 
 		private void RecvRoomMessage(MultiPlayRecvData data)

@@ -107,13 +107,17 @@ namespace SRPG.Tests
 		}
 
 		[Fact]
-		public void LosingTheRoom_EntersDisconnected()
+		public void LosingTheRoom_TellsThePlayerWhoseOKRetreatsAndExits()
 		{
 			this.Start(2, "State_MapCommandMultiPlay");
 			Room.Leave(2);
 			this.Run(2);
 
 			Assert.Equal("State_Disconnected", this.mScene.StateName);
+			Assert.Contains("view shown: ConfirmBox: The connection was lost. The quest ends.", this.mLog);
+			Assert.True(EngineHost.ClickButton("OK"));
+			this.RunUntil("Home");
+			Assert.Equal(BattleCore.QuestResult.Retreat, this.Battle.GetQuestResult());
 		}
 
 		// The local room owner loses and chooses to continue; player 2 echoes its choice.
