@@ -455,9 +455,18 @@ namespace SRPG
 			PlayerPrefs.SetInt(this.QuestStateKey, (int)state);
 		}
 
-		/// <summary>Online the result goes to the game server; offline nothing is sent.</summary>
+		/// <summary>
+		/// Online the result goes to the game server; offline nothing is sent. In a room, the other
+		/// started players with a FUID who are not among the player's multi friends are first contacts.
+		/// </summary>
 		private void SubmitResult()
 		{
+			if (this.IsInRoom)
+			{
+				MyPhoton photon = PunMonoSingleton<MyPhoton>.Instance;
+				List<MultiFuid> friends = MonoSingleton<GameManager>.Instance.Player.MultiFuids;
+				this.mFirstContact = photon.GetMyPlayersStarted().FindAll(p => p.playerIndex != photon.MyPlayerIndex && !string.IsNullOrEmpty(p.FUID) && !friends.Exists(f => f.fuid == p.FUID)).Count;
+			}
 			if (Network.Mode != Network.EConnectMode.Online)
 			{
 				this.mQuestResultSent = true;

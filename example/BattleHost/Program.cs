@@ -24,7 +24,7 @@ namespace BattleHost
 	//   state                    the scene's state, its units, arrows and buttons
 	//   cell X Y                 the screen pixel of a map cell's centre
 	//   play NAME                start the event script Resources/Events/NAME
-	//   remote join ID INDEX     a remote player joins (started) / remote leave ID: leaves the room
+	//   remote join ID INDEX [FUID]  a remote player joins (started, with its FUID) / remote leave ID: leaves the room
 	//   remote send ID JSON      the remote player sends a room message
 	//   remote move ID X Y       ... sends the current unit's move to (X, Y) / remote attack ID X Y:
 	//                            its attack on (X, Y) / remote end ID DIR: its end facing DIR
@@ -175,6 +175,7 @@ namespace BattleHost
 			{
 				case "join":
 					Join(id, int.Parse(w[3]), false);
+					Room.Players.FindLast(p => p.ID == id).Properties["FUID"] = w.Length > 4 ? w[4] : null;
 					break;
 				case "leave":
 					Room.Leave(id);

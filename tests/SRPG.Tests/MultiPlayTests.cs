@@ -22,7 +22,7 @@ namespace SRPG.Tests
 			Room.Close();
 		}
 
-		private void Start(int localID, string state)
+		private void Start(int localID, string state, string fuid = null)
 		{
 			EngineHost.Reset();
 			Room.Close();
@@ -32,6 +32,7 @@ namespace SRPG.Tests
 				Room.Player player = Room.Join(id, id == localID);
 				player.Properties["playerIndex"] = id;
 				player.Properties["start"] = true;
+				player.Properties["FUID"] = fuid;
 			}
 			this.Load("QE_MP_0001");
 			this.RunUntil(state, 600);
@@ -174,6 +175,19 @@ namespace SRPG.Tests
 
 			Assert.Single(this.Sent(CONTINUE));
 			Assert.All(this.mScene.Battle.Player, u => Assert.False(u.IsDead));
+		}
+
+		// Player 2 is new (F0009) or already among the multi friends (F0002, not followed).
+		[Theory]
+		[InlineData("F0009", true)]
+		[InlineData("F0002", false)]
+		public void WinWithANewPartner_ShowsTheFirstContactPopup(string fuid, bool shown)
+		{
+			this.Start(1, "State_MapCommand", fuid);
+			this.mScene.DEBUG_WIN();
+			this.RunUntil("Home");
+
+			Assert.Equal(shown, this.mLog.Contains("view shown: FirstContact"));
 		}
 	}
 }
