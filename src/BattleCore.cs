@@ -375,8 +375,8 @@ namespace SRPG
 			return this.Units.Find(u => u.x == x && u.y == y && IsOnField(u));
 		}
 
-		// Steps from the unit's cell: -1 where it cannot end its move.
-		public GridMap<int> CreateMoveMap(Unit unit)
+		// Steps from the unit's cell: -1 where it cannot end its move (passing: cannot walk through).
+		public GridMap<int> CreateMoveMap(Unit unit, bool passing = false)
 		{
 			GridMap<int> map = new GridMap<int>(this.CurrentMap.Width, this.CurrentMap.Height);
 			map.fill(-1);
@@ -408,7 +408,7 @@ namespace SRPG
 			foreach (Unit other in this.Units)
 			{
 				// A jump caster away from the field lands back on its cell, so no one may stop there.
-				if (other != unit && !other.IsDead && !other.IsGimmick)
+				if (other != unit && !other.IsDead && !other.IsGimmick && !passing)
 				{
 					map.set(other.x, other.y, -1);
 				}

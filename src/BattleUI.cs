@@ -27,6 +27,7 @@ namespace SRPG
 			this.SkillWindow = this.AddView("SkillWindow", "Back").AddComponent<UnitAbilitySkillList>();
 			this.AddView("InputDirection", "Back");
 			this.AddView("GridEventSelect", "OK", "Back");
+			this.AddView("TargetSelect", "Back");
 			GameObject supports = this.AddView("SupportSelect", "Decide", "Cancel");
 			// A button per support (named after its player) chooses it.
 			foreach (SupportData support in GR.MonoSingleton<GameManager>.Instance.Player.Supports)
@@ -144,5 +145,7 @@ namespace SRPG
 		public void OnSkillSelectEnd() { this.Show("SkillWindow", false); }
 		public void OnGridEventSelectStart() { this.Show("GridEventSelect", true); }
 		public void OnGridEventSelectEnd() { this.Show("GridEventSelect", false); }
+		public void OnTargetSelectStart() { this.Show("TargetSelect", true); }
+		public void OnTargetSelectEnd() { this.Show("TargetSelect", false); }
 	}
 }

@@ -332,7 +332,7 @@ namespace SRPG
 			Unit unit = this.mBattle.CurrentUnit;
 			TacticsUnitController controller = this.FindUnitController(unit);
 			IntVector2 cell = this.CalcCoord(controller.CenterPosition);
-			GridMap<int> access = this.CreateCurrentAccessMap();
+			GridMap<int> access = this.CreateCurrentAccessMap(true);
 			bool ok = access.isValid(cell.x, cell.y) && access.get(cell.x, cell.y) >= 0;
 			if (check)
 			{

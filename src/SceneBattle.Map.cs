@@ -152,13 +152,13 @@ namespace SRPG
 			return hit;
 		}
 
-		/// <summary>Where the current unit may end its move; only its own cell once it has moved.</summary>
-		private GridMap<int> CreateCurrentAccessMap()
+		/// <summary>Where the current unit may walk (through allies), or with stop end its move; only its own cell once it has moved.</summary>
+		private GridMap<int> CreateCurrentAccessMap(bool stop = false)
 		{
 			Unit unit = this.mBattle.CurrentUnit;
 			if (!unit.IsMoved)
 			{
-				return this.mBattle.CreateMoveMap(unit);
+				return this.mBattle.CreateMoveMap(unit, !stop);
 			}
 			GridMap<int> map = new GridMap<int>(this.mBattle.CurrentMap.Width, this.mBattle.CurrentMap.Height);
 			map.fill(-1);

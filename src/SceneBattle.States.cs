@@ -185,6 +185,7 @@ namespace SRPG
 				self.mTacticsSceneRoot.ShowGridLayer(1, this.mRange, GameSettings.Instance.Colors.AttackArea, true);
 				self.mTouchController.OnClick += this.OnClick;
 				self.mOnRequestStateChange = this.OnStateChange;
+				self.mBattleUI.OnTargetSelectStart();
 				Debug.Log("select target: " + self.mTargetSelectorParam.Skill.Name);
 			}
 
@@ -193,6 +194,7 @@ namespace SRPG
 				self.mTouchController.OnClick -= this.OnClick;
 				self.mOnRequestStateChange = null;
 				self.mTacticsSceneRoot.HideGridLayer(1);
+				self.mBattleUI.OnTargetSelectEnd();
 			}
 
 			private void OnClick(Vector2 screenPosition)

@@ -36,6 +36,8 @@ namespace SRPG
 			{
 				self.mTouchController.OnClick -= this.OnScreenClick;
 				self.mOnRequestStateChange = null;
+				// The model faces the unit's direction from now on (on Back the move input turns it again).
+				self.FindUnitController(self.mBattle.CurrentUnit).AutoUpdateRotation = true;
 				for (int i = 0; i < this.mArrows.Length; i++)
 				{
 					UnityEngine.Object.Destroy(this.mArrows[i].gameObject);

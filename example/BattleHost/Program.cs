@@ -253,7 +253,7 @@ namespace BattleHost
 				RectTransform gauge = c.HPGaugeTransform;
 				string shown = gauge != null && gauge.gameObject.activeInHierarchy ? string.Format(CultureInfo.InvariantCulture, " gauge ({0:0}, {1:0}) shows {2}", gauge.anchoredPosition.x, gauge.anchoredPosition.y, gauge.GetComponent<Text>().text) : "";
 				Console.WriteLine(string.Format("  {0} {1}: cell ({2}, {3}) screen {4}{5} HP {6}/{7} jewels {8}{9}{10}", u.Side + (u.OwnerPlayerIndex > 0 ? " (player " + u.OwnerPlayerIndex + ")" : ""), u.UnitName, cell.x, cell.y, Screen(c.transform.position), shown,
-					(int)u.CurrentStatus.param.hp, (int)u.MaximumStatus.param.hp, u.Gems, conds.Count > 0 ? " " + string.Join(",", conds) : "", u.IsDead ? " dead" : u.CastSkill != null ? " casting " + u.CastSkill.Name : ""));
+					(int)u.CurrentStatus.param.hp, (int)u.MaximumStatus.param.hp, u.Gems, conds.Count > 0 ? " " + string.Join(",", conds) : "", u.IsDead ? " dead" : u.CastSkill != null ? " casting " + u.CastSkill.Name : "") + " facing " + c.CalcUnitDirectionFromRotation());
 			}
 			for (EUnitDirection dir = EUnitDirection.PositiveX; dir < EUnitDirection.Auto; dir++)
 			{

@@ -80,8 +80,27 @@ namespace SRPG.Tests
 			Assert.True(carl.IsActed);
 		}
 
+		// Bob on (0, 1) is ringed by Alice, Carl and Dina: he walks past them but may not stop on one.
 		[Fact]
-		public void SkillChoice_ATapOutsideTheRangeCancelsAndOneOnATargetUsesTheSkill()
+		public void MoveInput_AUnitWalksPastAlliesButIsPutBackFromOne()
+		{
+			Unit bob = this.Unit("Bob");
+			this.EndTurn(EUnitDirection.PositiveX);
+			this.RunUntil("State_MapCommand");
+			this.TapCell(1, 2);
+			Assert.Equal(new IntVector2(1, 2), this.Cell(bob));
+			// The stick pushed down-right runs along -z, onto Dina's cell (1, 1).
+			this.Drag(new Vector2(200f, 200f), new Vector2(300f, 100f), 20);
+			this.Run(40);
+			Assert.Equal(new IntVector2(1, 1), this.Cell(bob));
+			Assert.Equal("blocked marker shown", this.mLog.FindLast(m => m.StartsWith("blocked marker")));
+			this.EndTurn(EUnitDirection.PositiveX);
+			Assert.Equal(new IntVector2(0, 1), this.Cell(bob));
+			Assert.Equal(1, bob.y);
+		}
+
+		[Fact]
+		public void SkillChoice_ATapOutsideTheRangeOrBackCancelsAndOneOnATargetUsesTheSkill()
 		{
 			Unit carl = this.Unit("Carl");
 			Unit goblin = this.Unit("Goblin");
@@ -91,6 +110,9 @@ namespace SRPG.Tests
 			this.Click("Slash");
 			Assert.Equal("State_SelectTargetV2", this.mScene.StateName);
 			this.TapCell(4, 2);
+			Assert.Equal("State_SelectSkillV2", this.mScene.StateName);
+			this.Click("Slash");
+			this.Click("Back");
 			Assert.Equal("State_SelectSkillV2", this.mScene.StateName);
 			this.Click("Slash");
 			this.TapCell(1, 2);
@@ -132,6 +154,7 @@ namespace SRPG.Tests
 			this.EndTurn(EUnitDirection.NegativeY);
 			this.RunUntil("State_MapCommand");
 			Assert.Equal(EUnitDirection.NegativeY, carl.Direction);
+			Assert.Equal(EUnitDirection.NegativeY, this.Controller(carl).CalcUnitDirectionFromRotation());
 			Assert.Equal("Bob", this.Battle.CurrentUnit.UnitName);
 		}
 
