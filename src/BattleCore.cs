@@ -113,6 +113,7 @@ namespace SRPG
 				unit.CastSkill = null;
 				this.Units.Add(unit);
 			}
+			this.Units.ForEach(u => u.UpdateBuffStatus());
 			this.mMapStarted = false;
 			this.mMapEnded = false;
 			this.mForcedResult = QuestResult.Pending;
@@ -209,11 +210,26 @@ namespace SRPG
 			{
 				if (unit.IsDead)
 				{
+					// Back on the free cell nearest to where it fell (other fallen players keep theirs).
+					Grid cell = null;
+					for (int y = 0; y < this.CurrentMap.Height; y++)
+					{
+						for (int x = 0; x < this.CurrentMap.Width; x++)
+						{
+							if (!this.Units.Exists(u => u != unit && u.x == x && u.y == y && (!u.IsDead || u.Side == EUnitSide.Player)) && (cell == null || Distance(unit.x, unit.y, x, y) < Distance(unit.x, unit.y, cell.x, cell.y)))
+							{
+								cell = this.CurrentMap[x, y];
+							}
+						}
+					}
+					unit.x = cell.x;
+					unit.y = cell.y;
 					unit.CurrentStatus.param.hp = unit.MaximumStatus.param.hp;
 					unit.CondAttachments.RemoveAll(a => !a.IsPassive);
 					unit.CastSkill = null;
 				}
 			}
+			this.Units.ForEach(u => u.UpdateBuffStatus());
 			this.mForcedResult = QuestResult.Pending;
 			this.mMapEnded = false;
 			this.Logs.Clear();
@@ -430,6 +446,7 @@ namespace SRPG
 				unit.Direction = dir;
 			}
 			unit.IsMoved = true;
+			this.Units.ForEach(u => u.UpdateBuffStatus());
 		}
 
 		public void MoveMultiPlayer(Unit unit, int x, int y, EUnitDirection dir)
@@ -574,6 +591,7 @@ namespace SRPG
 				{
 					this.mRecord.items.AddRange(target.Drop.items);
 				}
+				this.Units.ForEach(u => u.UpdateBuffStatus());
 			}
 		}
 

@@ -7,6 +7,7 @@ namespace SRPG
 	public class Unit
 	{
 		private BattleCore mBattle;
+		private MasterParam mMaster;
 		private SkillData mAttackSkill;
 		private string mVoiceSheet;
 
@@ -36,7 +37,7 @@ namespace SRPG
 		public SkillData CastSkill;
 		public BaseStatus MaximumStatus;
 		public BaseStatus CurrentStatus;
-		public List<AbilityData> BattleAbilitys;
+		public BattleAbilityList BattleAbilitys;
 		public List<SkillData> BattleSkills = new List<SkillData>();
 		public List<BuffAttachment> BuffAttachments = new List<BuffAttachment>();
 		public List<CondAttachment> CondAttachments = new List<CondAttachment>();
@@ -50,22 +51,15 @@ namespace SRPG
 			this.UnitName = data.name;
 			this.Lv = data.Lv;
 			this.Side = side;
-			this.BattleAbilitys = new List<AbilityData>(this.Job.LearnAbilitys);
+			this.mMaster = master;
 			this.mAttackSkill = new SkillData(master.GetSkill(this.Job.atkskill));
-			this.BattleSkills.Add(this.mAttackSkill);
-			foreach (AbilityData ability in this.BattleAbilitys)
-			{
-				foreach (string skill in ability.skills)
-				{
-					this.BattleSkills.Add(new SkillData(master.GetSkill(skill)));
-				}
-			}
+			this.BattleAbilitys = new BattleAbilityList(this, this.Job.LearnAbilitys);
+			this.BuildSkills();
 			this.MaximumStatus = new BaseStatus(data.Status);
 			foreach (string iname in this.Job.buffs)
 			{
 				BuffEffectParam buff = master.GetBuff(iname);
 				this.BuffAttachments.Add(new BuffAttachment { user = this, Param = buff, CalcType = buff.CalcType, IsPassive = true, CheckTiming = EffectCheckTimings.Eternal, status = buff.status });
-				this.MaximumStatus.Add(buff.status);
 			}
 			foreach (EUnitCondition condition in this.Job.conds)
 			{
@@ -155,6 +149,69 @@ namespace SRPG
 			{
 				MonoSingleton<MySound>.Instance.PlayVoice(this.mVoiceSheet + name);
 			}
+		}
+
+		// The attack skill and the skills of the equipped abilities.
+		public void BuildSkills()
+		{
+			this.BattleSkills.Clear();
+			this.BattleSkills.Add(this.mAttackSkill);
+			foreach (AbilityData ability in this.BattleAbilitys)
+			{
+				foreach (string skill in ability.skills)
+				{
+					this.BattleSkills.Add(new SkillData(this.mMaster.GetSkill(skill)));
+				}
+			}
+		}
+
+		// The unit's own status plus each buff as many times as it counts; current hp and jewels stay.
+		public void UpdateBuffStatus()
+		{
+			BaseStatus status = new BaseStatus(this.UnitData.Status);
+			foreach (BuffAttachment buff in this.BuffAttachments)
+			{
+				for (int i = this.GetBuffCount(buff); i > 0; i--)
+				{
+					status.Add(buff.status);
+				}
+			}
+			BaseStatus current = new BaseStatus(status);
+			current.param.hp = this.CurrentStatus.param.hp;
+			current.param.mp = this.CurrentStatus.param.mp;
+			this.MaximumStatus = status;
+			this.CurrentStatus = current;
+		}
+
+		// As the unit inspector counts a buff: none before a kill (or with no ally near for a near-ally
+		// buff), else min(kills, mAppMct) copies plus min(allies, mAppMct) - 1.
+		private int GetBuffCount(BuffAttachment buff)
+		{
+			BuffEffectParam param = buff.Param;
+			if (param == null)
+			{
+				return 1;
+			}
+			int stack = 0;
+			if (param.mAppType == EAppType.AllKillCount || param.mAppType == EAppType.SelfKillCount)
+			{
+				int kills = param.mAppType == EAppType.AllKillCount ? this.mBattle.GetDeadCountEnemy() : this.KillCount;
+				if (kills == 0)
+				{
+					return 0;
+				}
+				stack = Math.Min(kills, param.mAppMct) - 1;
+			}
+			if (param.mEffRange == EEffRange.SelfNearAlly && param.mAppMct > 0)
+			{
+				int allies = this.GetAllyUnitNum(buff.user);
+				if (allies == 0)
+				{
+					return 0;
+				}
+				stack += Math.Min(allies, param.mAppMct) - 1;
+			}
+			return 1 + Math.Max(0, stack);
 		}
 
 		public bool IsDisableGimmick()

@@ -140,6 +140,20 @@ namespace SRPG.Tests
 		}
 
 		[Fact]
+		public void KillCountBuff_CountsFromTheFirstKill()
+		{
+			// Carl's rally (atk +2, once per kill up to 3, with an ally near) counts none before a kill.
+			BattleCore battle = Start("QE_ST_0001", 1);
+			Unit carl = battle.CurrentUnit;
+			Unit goblin = Find(battle, "Goblin");
+			battle.Move(goblin, 1, 2, EUnitDirection.NegativeX);
+			Assert.Equal(16 - 4, battle.GetCommandResult(carl, 0, 2, 1, 2, carl.GetAttackSkill()).targets[0].hp_damage);
+			goblin.CurrentStatus.param.hp = 1;
+			battle.EntryBattle(EBattleCommand.Attack, carl, null, null, 1, 2);
+			Assert.Equal(18, (int)carl.CurrentStatus.param.atk);
+		}
+
+		[Fact]
 		public void Condition_SetDamagesThenIsCured()
 		{
 			BattleCore battle = Start("QE_ST_0001", 1);
@@ -213,8 +227,12 @@ namespace SRPG.Tests
 				battle.ForceDead(player);
 			}
 			Assert.Equal(BattleCore.QuestResult.Lose, battle.GetQuestResult());
+			// A goblin stands where Bob fell: he comes back on the nearest cell free of his party.
+			battle.Move(Find(battle, "Goblin"), 0, 1, EUnitDirection.Auto);
 
 			battle.ContinueStart(99, 7);
+			Unit bob = Find(battle, "Bob");
+			Assert.Equal(new int[] { 1, 0 }, new int[] { bob.x, bob.y });
 			Assert.Equal(99L, battle.BtlID);
 			Assert.Equal(7, battle.Seed);
 			Assert.Equal(BattleCore.QuestResult.Pending, battle.GetQuestResult());

@@ -133,6 +133,7 @@ namespace SRPG.Tests
 			Click("Black Magic");
 			Assert.Equal("Black Magic", dina.BattleAbilitys[0].AbilityName);
 			Assert.Equal("White Magic", dina.UnitData.LearnAbilitys[1].AbilityName);
+			Assert.Equal(new[] { "Slash", "Fire" }, dina.BattleSkills.ConvertAll(s => s.Name));
 
 			Click("Condition");
 			Click("Poison");
