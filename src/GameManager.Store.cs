@@ -6,20 +6,23 @@ namespace SRPG
 	{
 		public delegate void BuyCoinEvent();
 
-		// Buys coins at the store: a paid purchase adds its coins and ends with onEnd, an unpaid
-		// one ends with onCancel.
+		// Offers to buy coins; OK buys them at the store: a paid purchase adds its coins and ends with
+		// onEnd, an unpaid one ends with onCancel, as Cancel does.
 		public void ConfirmBuyCoin(BuyCoinEvent onEnd, BuyCoinEvent onCancel)
 		{
-			int coins = Store.Purchase();
-			if (coins > 0)
+			UIUtility.ConfirmBox(LocalizedText.Get("sys.CONFIRM_BUY_COIN"), null, delegate
 			{
-				this.Player.Coin += coins;
-				onEnd();
-			}
-			else
-			{
-				onCancel();
-			}
+				int coins = Store.Purchase();
+				if (coins > 0)
+				{
+					this.Player.Coin += coins;
+					onEnd();
+				}
+				else
+				{
+					onCancel();
+				}
+			}, delegate { onCancel(); }, null, false, -1);
 		}
 	}
 }

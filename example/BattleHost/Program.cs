@@ -63,6 +63,11 @@ namespace BattleHost
 			GameServer.ApiServer server = null;
 			if (quest != null)
 			{
+				if (GR.MonoSingleton<GameManager>.Instance.MasterParam.GetQuest(quest) == null)
+				{
+					Console.WriteLine("no quest " + quest);
+					return 1;
+				}
 				if (online)
 				{
 					int port = new Random().Next(20000, 40000);

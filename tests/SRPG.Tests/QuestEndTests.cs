@@ -187,6 +187,7 @@ namespace SRPG.Tests
 		[InlineData("{\"stat\":2}", 30, "Home")]
 		[InlineData("{\"stat\":3}", 30, "State_ContinueQuest")]
 		[InlineData("unpaid", 0, "Home")]
+		[InlineData("nobuy", 0, "Home")]
 		[InlineData("paid", 0, "State_MapCommand")]
 		[InlineData("cancel", 30, "Home")]
 		[InlineData("disabled", 30, "Home")]
@@ -210,6 +211,11 @@ namespace SRPG.Tests
 				if (how == "paid")
 					CoinStore.Store.SetPaid(20);
 				this.Click(how == "cancel" ? "Cancel" : "OK");
+				if (coins == 0)
+				{
+					Assert.Equal("view shown: ConfirmBox: Not enough coins. Buy coins at the store?", this.mLog[this.mLog.Count - 1]);
+					this.Click(how == "nobuy" ? "Cancel" : "OK");
+				}
 				if (how == "paid")
 				{
 					Assert.Contains("view shown: ConfirmBox: Continue the quest for 10 coins? (You have 20 coins.)", this.mLog);
