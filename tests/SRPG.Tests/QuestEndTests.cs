@@ -268,7 +268,7 @@ namespace SRPG.Tests
 			this.Start("QE_AR_0001");
 			this.mScene.CurrentQuest.Silent = false;
 			if (result == BattleCore.QuestResult.Lose)
-				this.Battle.Player.ForEach(u => u.CurrentStatus.param.atk = 0);
+				this.Battle.Player.ForEach(u => u.CurrentStatus.param.hp = 1);
 			this.mLog.Clear();
 			this.Click("Skip");
 			Assert.Equal(result, this.Battle.GetQuestResult());
