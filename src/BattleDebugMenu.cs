@@ -215,7 +215,8 @@ namespace SRPG
 			{
 				// Re-arms the unit parameter display that the property setters kept suppressing
 				// while the overlay was open.
-				SceneBattle.Instance.DEBUG_UNIT_PARAM_ENABLE = true;
+				if (SceneBattle.Instance != null)
+					SceneBattle.Instance.DEBUG_UNIT_PARAM_ENABLE = true;
 				UnityEngine.Object.Destroy(gameObject);
 			}
 		}
@@ -313,11 +314,11 @@ namespace SRPG
 				for (int i = 0; i < names.Count; i++)
 				{
 					var ability = names[i];
-					if (GUILayout.Button(ability.AbilityName))
+					if (GUILayout.Button(ability.AbilityName) && unactives.Count > 0)
 					{
 						var tmp = ability;
 						// Swaps the clicked learned ability with the first battle ability in
-						// place; this needs at least one entry in BattleAbilitys.
+						// place; with no battle ability the click does nothing.
 						names[i] = unactives[0];
 						unactives[0] = tmp;
 					}

@@ -779,7 +779,8 @@ namespace SRPG
                             {
                                 yield return new WaitForEndOfFrame();
                             }
-                            UnityEngine.Object.Destroy(seq.gameObject);
+                            if (seq != null)
+                                UnityEngine.Object.Destroy(seq.gameObject);
                         }
                     }
                     bool selectLatestQuest = false;
@@ -1000,9 +1001,9 @@ namespace SRPG
             {
                 GameObject effect = null;
                 if (this.mLog.type == LogAutoHeal.HealType.Jewel)
-                    effect = this.self.mAutoHealEffectTemplate;
-                else
                     effect = this.self.mMapAddGemEffectTemplate;
+                else
+                    effect = this.self.mAutoHealEffectTemplate;
 
                 if (effect != null)
                 {

@@ -186,9 +186,9 @@ namespace SRPG
                                 {
                                     text = text + "\n attack ban:" + (((int)status.enchant_assist.notatk != (int)currentStatus.enchant_assist.notatk) ? (status.enchant_assist.notatk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.notatk.ToString() + "％";
                                 }
-                                if (currentStatus.enchant_assist.berserk != 0)
+                                if (currentStatus.enchant_assist.zombie != 0)
                                 {
-                                    text = text + "\n Kyoka:" + (((int)status.enchant_assist.berserk != (int)currentStatus.enchant_assist.berserk) ? (status.enchant_assist.berserk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.berserk.ToString() + "％";
+                                    text = text + "\n zombie:" + (((int)status.enchant_assist.zombie != (int)currentStatus.enchant_assist.zombie) ? (status.enchant_assist.zombie.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.zombie.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.death != 0)
                                 {

@@ -67,7 +67,8 @@ namespace SRPG
 				var ret = new MultiPlayContinueRequest();
 				ret.playerID = player.playerID;
 				ret.flag = flag;
-				ret.units = units;
+				if (units != null)
+					ret.units = units;
 				ret.seed = seed;
 				ret.btlid = btlid;
 				this.mReqPool.Add(ret);

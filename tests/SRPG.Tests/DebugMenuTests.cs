@@ -81,6 +81,13 @@ namespace SRPG.Tests
 			Click("Close Up");
 			Assert.Null(Control("Close Up"));
 			Assert.NotNull(Control("Alice[X:0 Y:0]"));
+
+			// Opened with no battle scene, the overlay still closes.
+			EngineHost.Reset();
+			new GameObject("BattleDebugMenu").AddComponent(typeof(SceneBattle).Assembly.GetType("SRPG.BattleDebugMenu"));
+			EngineHost.RunFrames(1, Dt);
+			Click("Close Up");
+			Assert.Null(GameObject.Find("BattleDebugMenu"));
 		}
 
 		[Fact]

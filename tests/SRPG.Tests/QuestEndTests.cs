@@ -169,6 +169,10 @@ namespace SRPG.Tests
 			if (versus != null)
 				JoinRoom((bool)versus);
 			this.Start(quest);
+			// The tower's first win has a clear event script with nothing to play.
+			System.IO.File.WriteAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Events", "ev_empty.json"), "{ \"Sequences\": [] }");
+			if (quest == "QE_TW_0001")
+				this.mScene.CurrentQuest.event_clear = "ev_empty";
 			this.mScene.DEBUG_WIN();
 			this.RunUntil(() => this.mLog.Contains("view shown: " + result));
 			// The arena is silent: no banner and no jingle.
