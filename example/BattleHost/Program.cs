@@ -63,7 +63,8 @@ namespace BattleHost
 			GameServer.ApiServer server = null;
 			if (quest != null)
 			{
-				if (GR.MonoSingleton<GameManager>.Instance.MasterParam.GetQuest(quest) == null)
+				QuestParam param = GR.MonoSingleton<GameManager>.Instance.MasterParam.GetQuest(quest);
+				if (param == null)
 				{
 					Console.WriteLine("no quest " + quest);
 					return 1;
@@ -78,8 +79,7 @@ namespace BattleHost
 				GlobalVars.SelectedQuestID = quest;
 				for (int id = 1; id <= players; id++)
 					Join(id, id, id == 1);
-				QuestTypes type = GR.MonoSingleton<GameManager>.Instance.MasterParam.GetQuest(quest).type;
-				Room.Properties["versus"] = type == QuestTypes.VersusFree || type == QuestTypes.VersusRank;
+				Room.Properties["versus"] = param.type == QuestTypes.VersusFree || param.type == QuestTypes.VersusRank;
 				SceneManager.LoadScene("Battle");
 				RunFrames(1, FrameTime);
 			}
