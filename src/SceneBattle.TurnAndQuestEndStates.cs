@@ -93,7 +93,7 @@ namespace SRPG
                         }
                         // Captured before UnitEnd so that a change afterwards shows the unit died
                         // from damage applied at the end of its action.
-                        bool prev = this.mCurrentUnit.IsDead;
+                        bool wasDead = this.mCurrentUnit.IsDead;
                         self.Battle.UnitEnd();
                         if (self.IsPlayingArenaQuest)
                         {
@@ -114,7 +114,7 @@ namespace SRPG
                             // A unit that died, or took damage without a condition, skips the
                             // shake. The number pops up at once, and only if the unit's death
                             // state changed.
-                            if ((logDamage != null) && (prev != this.mCurrentUnit.IsDead))
+                            if ((logDamage != null) && (wasDead != this.mCurrentUnit.IsDead))
                             {
                                 self.PopupDamageNumber(this.mController.transform.position, logDamage.damage);
                             }
