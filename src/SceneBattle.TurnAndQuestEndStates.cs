@@ -254,8 +254,7 @@ namespace SRPG
                         self.OnQuestEnd.Invoke();
                         if (self.Battle.IsMultiPlay)
                         {
-                            GameManager instance = GR.MonoSingleton<GameManager>.Instance;
-                            instance.Player.IncrementChallengeMultiNum();
+                            GR.MonoSingleton<GameManager>.Instance.Player.IncrementChallengeMultiNum();
                         }
                         if (!self.IsPlayingArenaQuest)
                         {
