@@ -275,13 +275,13 @@ namespace SRPG
                                 self.mBattleUI.OnQuestWin();
                             }
                             GR.MonoSingleton<MySound>.Instance.PlayJingle("JIN_0002", 0f, null);
-                            Unit currentunit = null;
+                            Unit speaker = null;
                             // A skipped arena fight has no meaningful current unit, so the
                             // player-side leader who is in the entry and not a sub speaks the
                             // victory line.
                             if (self.IsPlayingArenaQuest && self.Battle.IsArenaSkip)
                             {
-                                currentunit = self.Battle.Units.Find((u) => {
+                                speaker = self.Battle.Units.Find((u) => {
                                     if (u == self.Battle.Leader && u.Side == EUnitSide.Player && u.IsEntry && !u.IsSub)
                                     {
                                         return true;
@@ -291,18 +291,18 @@ namespace SRPG
                             }
                             else
                             {
-                                currentunit = self.Battle.CurrentUnit;
+                                speaker = self.Battle.CurrentUnit;
                                 // If an enemy acted last, the victory line goes to the last
                                 // player-side unit that used a skill. With none recorded, the
                                 // enemy unit keeps it.
-                                if (currentunit != null && currentunit.Side != EUnitSide.Player && self.mLastPlayerSideUseSkillUnit != null)
+                                if (speaker != null && speaker.Side != EUnitSide.Player && self.mLastPlayerSideUseSkillUnit != null)
                                 {
-                                    currentunit = self.mLastPlayerSideUseSkillUnit;
+                                    speaker = self.mLastPlayerSideUseSkillUnit;
                                 }
                             }
-                            if (currentunit != null)
+                            if (speaker != null)
                             {
-                                currentunit.PlayBattleVoice("battle_0029");
+                                speaker.PlayBattleVoice("battle_0029");
                             }
                         }
                         if (self.mBattleUI_MultiPlay != null)
