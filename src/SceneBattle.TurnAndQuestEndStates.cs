@@ -450,17 +450,17 @@ namespace SRPG
                 else
                 {
                     bool isParticipant = false;
-                    bool isVersusLose = false;
+                    bool isVersus = false;
                     if (self.Battle.IsMultiPlay)
                     {
                         List<MultiFuid> followList = GR.MonoSingleton<GameManager>.Instance.Player.MultiFuids;
                         MyPhoton photon = PunMonoSingleton<MyPhoton>.Instance;
-                        List<JSON_MyPhotonPlayerParam> rooms = photon.GetMyPlayersStarted();
-                        if ((rooms != null) && (GR.MonoSingleton<GameManager>.Instance.Player != null))
+                        List<JSON_MyPhotonPlayerParam> startedPlayers = photon.GetMyPlayersStarted();
+                        if ((startedPlayers != null) && (GR.MonoSingleton<GameManager>.Instance.Player != null))
                         {
-                            for (int j = 0; j < rooms.Count; j++)
+                            for (int j = 0; j < startedPlayers.Count; j++)
                             {
-                                JSON_MyPhotonPlayerParam startedPlayer = rooms[j];
+                                JSON_MyPhotonPlayerParam startedPlayer = startedPlayers[j];
                                 if (startedPlayer == null)
                                 {
                                     continue;
@@ -482,15 +482,15 @@ namespace SRPG
                                     break;
                                 }
                             }
-                            // Stays false when rooms or the player is null, so versus matches only
+                            // Stays false when startedPlayers or the player is null, so versus matches only
                             // escape the early exit when the started-player list is available.
-                            isVersusLose = photon.IsMultiVersus;
+                            isVersus = photon.IsMultiVersus;
                         }
                     }
                     // With nothing recorded, no followed partner, no tower quest and no versus
                     // match, the result screen is skipped and the quest goes straight to exit once
                     // the result is sent.
-                    if ((questRecord.IsZero && !isParticipant) && ((self.CurrentQuest.type != QuestTypes.Tower) && !isVersusLose))
+                    if ((questRecord.IsZero && !isParticipant) && ((self.CurrentQuest.type != QuestTypes.Tower) && !isVersus))
                     {
                         self.ExitRequest = ExitRequests.End;
                     }
