@@ -663,13 +663,13 @@ namespace SRPG
                     int i = 0;
                     while (i < playerUnits.Count)
                     {
-                        TacticsUnitController unit = this.mScene.FindUnitController(playerUnits[i]);
+                        TacticsUnitController controller = this.mScene.FindUnitController(playerUnits[i]);
                         // Dead units are found before ContinueStart. Their controllers are removed
                         // from mTacticsUnits and then destroyed.
-                        if (unit != null && unit.Unit.IsDead)
+                        if (controller != null && controller.Unit.IsDead)
                         {
-                            this.mScene.mTacticsUnits.Remove(unit);
-                            GameUtility.DestroyGameObject(unit.gameObject);
+                            this.mScene.mTacticsUnits.Remove(controller);
+                            GameUtility.DestroyGameObject(controller.gameObject);
                         }
                         i++;
                     }
@@ -680,12 +680,12 @@ namespace SRPG
                     i = 0;
                     while (i < playerUnits.Count)
                     {
-                        TacticsUnitController unit2 = this.mScene.FindUnitController(playerUnits[i]);
+                        TacticsUnitController controller = this.mScene.FindUnitController(playerUnits[i]);
                         // Controllers that are left refresh their status icons after the continue
                         // has applied its changes.
-                        if (unit2 != null)
+                        if (controller != null)
                         {
-                            unit2.UpdateBadStatus();
+                            controller.UpdateBadStatus();
                         }
                         else
                         {
