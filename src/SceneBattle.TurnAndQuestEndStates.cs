@@ -924,8 +924,8 @@ namespace SRPG
             {
                 this.mLog = self.Battle.Logs.Peek as LogAutoHeal;
                 this.mController = self.FindUnitController(this.mLog.self);
-                this.mHealdHp = (int)this.mLog.self.CurrentStatus.param.hp;
-                this.mHealdMp = (int)this.mLog.self.CurrentStatus.param.mp;
+                this.mHealedHp = (int)this.mLog.self.CurrentStatus.param.hp;
+                this.mHealedMp = (int)this.mLog.self.CurrentStatus.param.mp;
 
                 // The battle has already applied the heal, so the healed values are saved first
                 // and HP is set back to beforeHp. The gauge then animates from the old value. End
@@ -950,8 +950,8 @@ namespace SRPG
             {
                 // Restores the post-heal HP and MP no matter how far the animation got. MP was
                 // never changed in Begin, so writing it back leaves it as it was.
-                this.mLog.self.CurrentStatus.param.hp = (OInt)this.mHealdHp;
-                this.mLog.self.CurrentStatus.param.mp = (OShort)this.mHealdMp;
+                this.mLog.self.CurrentStatus.param.hp = (OInt)this.mHealedHp;
+                this.mLog.self.CurrentStatus.param.mp = (OShort)this.mHealedMp;
                 this.mController.ResetHPGauge();
                 base.End(self);
             }
@@ -1027,8 +1027,8 @@ namespace SRPG
             private TacticsUnitController mController;
             private LogAutoHeal mLog;
             private State mState;
-            private int mHealdHp;
-            private int mHealdMp;
+            private int mHealedHp;
+            private int mHealedMp;
 
 			private enum State
 			{
