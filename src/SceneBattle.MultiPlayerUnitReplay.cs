@@ -276,8 +276,8 @@ namespace SRPG
 					}
 
 					// 経過時間に応じた数のコマンドを実行する
-					int wait_battle_result = System.Math.Min(this.mTurnCmdNum, (int)(this.mTurnSec * this.mTurnCmdNum / self.SEND_TURN_SEC)); // これだけ実行し切るまで時間を使う
-					while (this.mTurnCmdDoneNum < wait_battle_result)
+					int dueCmdNum = System.Math.Min(this.mTurnCmdNum, (int)(this.mTurnSec * this.mTurnCmdNum / self.SEND_TURN_SEC)); // これだけ実行し切るまで時間を使う
+					while (this.mTurnCmdDoneNum < dueCmdNum)
 					{
 						int wait_next_unit = 0;
 						// Always the head of the queue. A break leaves it queued and uncounted, so
@@ -457,7 +457,7 @@ namespace SRPG
 							self.GotoMapCommand();
 							break;
 						}
-					} // while(this.mTurnCmdDoneNum < wait_battle_result)
+					} // while(this.mTurnCmdDoneNum < dueCmdNum)
 
 					// 現在のターンのコマンドを実行完了したら次のターンに進める
 					if (this.mTurnCmdDoneNum >= this.mTurnCmdNum)
