@@ -168,16 +168,15 @@ namespace SRPG
 				yield return null;
 			}
 			DownloadUtility.PrepareInventoryAssets();
-			int i2 = 0;
-			while (i2 < mBattle.Units.Count)
+			int unitIndex = 0;
+			while (unitIndex < mBattle.Units.Count)
 			{
-				DownloadUtility.DownloadUnit(mBattle.Units[i2], true);
-				i2++;
+				DownloadUtility.DownloadUnit(mBattle.Units[unitIndex], true);
+				unitIndex++;
 			}
 			AssetManager.PrepareAssets("StreamingAssets/" + mBattle.CurrentMap.BGMName + ".acb");
 			AssetManager.PrepareAssets("StreamingAssets/" + mBattle.CurrentMap.BGMName + ".awb");
-			bool enabled = BackgroundDownloader.Instance.IsEnabled;
-			if (enabled)
+			if (BackgroundDownloader.Instance.IsEnabled)
 			{
 				AssetManager.PrepareAssets("UI/QuestAssets");
 				AssetManager.PrepareAssets("SkillSplash/splash_base");
@@ -187,8 +186,7 @@ namespace SRPG
 			// tutorial so it is not repeated.
 			if (GlobalVars.SelectedQuestID == "QE_OP_0002")
 			{
-				int isTuto = PlayerPrefs.GetInt("BattleTutorial", 0);
-				if (isTuto != 0)
+				if (PlayerPrefs.GetInt("BattleTutorial", 0) != 0)
 				{
 					MonoSingleton<GameManager>.Instance.RemoveBattleTutorial();
 					DebugUtility.LogWarning("Completed battle tutorial, not doing it again");
@@ -257,43 +255,43 @@ namespace SRPG
 						continue;
 					}
 					GameObject objUnit = new GameObject(unit.UnitName);
-					TacticsUnitController utc = objUnit.AddComponent<TacticsUnitController>();
-					utc.SetupUnit(unit);
+					TacticsUnitController controller = objUnit.AddComponent<TacticsUnitController>();
+					controller.SetupUnit(unit);
 					// Units are kept hidden while assets load. Visibility is decided for each unit
 					// further down.
-					utc.KeepUnitHidden = true;
-					utc.InitHPGauge(OverlayCanvas, GetGaugeTemplateFor(unit));
+					controller.KeepUnitHidden = true;
+					controller.InitHPGauge(OverlayCanvas, GetGaugeTemplateFor(unit));
 					unit.LoadBattleVoice();
 					if (Battle.IsMultiPlay)
 					{
 						JSON_MyPhotonPlayerParam ownerPlayer = PunMonoSingleton<MyPhoton>.Instance.GetMyPlayersStarted().Find((JSON_MyPhotonPlayerParam p) => p.playerIndex == unit.OwnerPlayerIndex);
-						utc.CreateOwnerIndexUI(OverlayCanvas, mUnitOwnerIndex, ownerPlayer);
-						utc.ShowOwnerIndexUI(false);
+						controller.CreateOwnerIndexUI(OverlayCanvas, mUnitOwnerIndex, ownerPlayer);
+						controller.ShowOwnerIndexUI(false);
 						if (Battle.IsMultiVersus)
 						{
-							GameObject template = ((unit.Side == EUnitSide.Player) ? mVersusPlayerTarget : mVersusEnemyTarget);
+							GameObject template = (unit.Side == EUnitSide.Player) ? mVersusPlayerTarget : mVersusEnemyTarget;
 							// Both versus templates are switched off so they never appear in the
 							// scene themselves.
 							mVersusPlayerTarget.gameObject.SetActive(false);
 							mVersusEnemyTarget.gameObject.SetActive(false);
-							utc.CreateVersusCursor(template);
-							utc.ShowVersusCursor(true);
-							utc.PlayVersusCursor(false);
+							controller.CreateVersusCursor(template);
+							controller.ShowVersusCursor(true);
+							controller.PlayVersusCursor(false);
 						}
 					}
 					objUnit.transform.parent = mTacticsSceneRoot.transform;
 					objUnit.transform.position = CalcGridCenter(mBattle.GetUnitGridPosition(unit));
-					mTacticsUnits.Add(utc);
+					mTacticsUnits.Add(controller);
 				}
 			}
 			while (true)
 			{
 				float progress = 0f;
-				int j2 = 0;
-				while (j2 < mTacticsUnits.Count)
+				int controllerIndex = 0;
+				while (controllerIndex < mTacticsUnits.Count)
 				{
-					progress += mTacticsUnits[j2].LoadProgress;
-					j2++;
+					progress += mTacticsUnits[controllerIndex].LoadProgress;
+					controllerIndex++;
 				}
 				// The bar shows the mean progress of all controllers. For example, values of 1,
 				// 0.5 and 0 give 0.5.
@@ -336,8 +334,7 @@ namespace SRPG
 			// All requests are started before any is awaited, so the loads overlap.
 			for (int n = 0; n < sceneNames.Count; n++)
 			{
-				LoadRequest request = AssetManager.LoadAsync<GameObject>(AssetPath.SkillScene(sceneNames[n]));
-				sceneRequests.Add(request);
+				sceneRequests.Add(AssetManager.LoadAsync<GameObject>(AssetPath.SkillScene(sceneNames[n])));
 			}
 			for (int o = 0; o < sceneRequests.Count; o++)
 			{
@@ -442,10 +439,9 @@ namespace SRPG
 			yield return AssetManager.UnloadUnusedAssets();
 			// The map counts as ready only after unused assets have been unloaded.
 			mMapReady = true;
-			GameManager instance = MonoSingleton<GameManager>.Instance;
 			// Background downloading for this quest starts only when bit 0 of the tutorial flags
 			// is clear and asset bundles are in use.
-			if ((instance.Player.TutorialFlags & 0x1) == 0L && GameUtility.Config_UseAssetBundles.Value)
+			if ((MonoSingleton<GameManager>.Instance.Player.TutorialFlags & 0x1) == 0L && GameUtility.Config_UseAssetBundles.Value)
 			{
 				BackgroundDownloader.Instance.StartBackgroundDownload(GlobalVars.SelectedQuestID);
 			}
