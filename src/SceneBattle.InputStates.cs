@@ -151,7 +151,7 @@ namespace SRPG
 			}
 		}
 
-		private class PupupData
+		private class PopupData
 		{
 			public int priority;
 
@@ -159,7 +159,7 @@ namespace SRPG
 
 			public float yOffset;
 
-			public PupupData(Vector3 position, int priority, float yOffset)
+			public PopupData(Vector3 position, int priority, float yOffset)
 			{
 				this.priority = priority;
 				this.position = position;
