@@ -253,17 +253,17 @@ namespace SRPG
 				this.mWalkableGrids = this.SceneOwner.CreateCurrentAccessMap();
 				this.mController.WalkableField = this.mWalkableGrids;
 				this.SceneOwner.ShowWalkableGrids(this.mWalkableGrids, 0);
-				IntVector2 intVector = this.SceneOwner.CalcCoord(this.mController.CenterPosition);
-				Grid grid = currentMap[intVector.x, intVector.y];
+				IntVector2 startCell = this.SceneOwner.CalcCoord(this.mController.CenterPosition);
+				Grid grid = currentMap[startCell.x, startCell.y];
 				this.mStart = this.SceneOwner.CalcGridCenter(grid);
-				this.mDestX = intVector.x;
-				this.mDestY = intVector.y;
+				this.mDestX = startCell.x;
+				this.mDestY = startCell.y;
 				this.mCurrentX = this.mDestX;
 				this.mCurrentY = this.mDestY;
 				// Positions here are in cell units, with the cell centre at +0.5. Cell (3, 4)
 				// becomes (3.5, 4.5), and flooring gives back the cell.
-				this.mBasePos.x = intVector.x + 0.5f;
-				this.mBasePos.y = intVector.y + 0.5f;
+				this.mBasePos.x = startCell.x + 0.5f;
+				this.mBasePos.y = startCell.y + 0.5f;
 				this.mTargetPos = this.mBasePos;
 				this.SceneOwner.SetMoveCamera();
 				this.SceneOwner.SendInputMoveStart(this.SceneOwner.Battle.CurrentUnit);
@@ -282,11 +282,11 @@ namespace SRPG
 				this.SceneOwner.mTouchController.OnDragEndDelegate -= new TouchController.DragEvent(this.OnDragEnd);
 				this.SceneOwner.mAllowCameraTranslation = true;
 				this.SceneOwner.mDisplayBlockedGridMarker = false;
-				List<TacticsUnitController> mTacticsUnits = this.SceneOwner.mTacticsUnits;
-				for (int i = 0; i < mTacticsUnits.Count; i++)
+				List<TacticsUnitController> controllers = this.SceneOwner.mTacticsUnits;
+				for (int i = 0; i < controllers.Count; i++)
 				{
-					mTacticsUnits[i].SetHPGaugeMode(TacticsUnitController.HPGaugeModes.Normal, null, null);
-					mTacticsUnits[i].SetHPChangeYosou(mTacticsUnits[i].VisibleHPValue);
+					controllers[i].SetHPGaugeMode(TacticsUnitController.HPGaugeModes.Normal, null, null);
+					controllers[i].SetHPChangeYosou(controllers[i].VisibleHPValue);
 				}
 				if (this.SceneOwner.Battle.EntryBattleMultiPlayTimeUp)
 				{
@@ -332,14 +332,14 @@ namespace SRPG
 							Unit targetUnit = tacticsUnitController.Unit;
 							if (targetUnit != null)
 							{
-								RectTransform hPGaugeTransform = tacticsUnitController.HPGaugeTransform;
-								if (!(hPGaugeTransform == null) && hPGaugeTransform.gameObject.activeInHierarchy)
+								RectTransform hpGaugeTransform = tacticsUnitController.HPGaugeTransform;
+								if (!(hpGaugeTransform == null) && hpGaugeTransform.gameObject.activeInHierarchy)
 								{
 									if (this.mShateiGrid.isValid(targetUnit.x, targetUnit.y) && this.mShateiGrid.get(targetUnit.x, targetUnit.y))
 									{
 										if (this.SceneOwner.mBattle.CheckSkillTarget(unit, targetUnit, attackSkill))
 										{
-											float magnitude = (hPGaugeTransform.anchoredPosition - localPos).magnitude;
+											float magnitude = (hpGaugeTransform.anchoredPosition - localPos).magnitude;
 											// A tap within 80 units of a gauge of a valid target
 											// in range selects that target instead of moving.
 											if (magnitude < nearestDistance && magnitude < 80f)
@@ -359,21 +359,21 @@ namespace SRPG
 						return;
 					}
 				}
-				IntVector2 intVector = this.SceneOwner.CalcClickedGrid(screenPos);
-				IntVector2 intVector2 = this.SceneOwner.CalcCoord(this.mController.transform.position);
-				if (intVector2 != intVector && !this.mController.IsPlayingFieldAction)
+				IntVector2 clickedCell = this.SceneOwner.CalcClickedGrid(screenPos);
+				IntVector2 unitCell = this.SceneOwner.CalcCoord(this.mController.transform.position);
+				if (unitCell != clickedCell && !this.mController.IsPlayingFieldAction)
 				{
 					if (SGHighlightObject.Instance() != null)
 					{
 						// When a highlight object exists, a tap moves the unit only onto the cell
 						// that is already highlighted.
-						if (intVector != SGHighlightObject.Instance().highlightedGrid)
+						if (clickedCell != SGHighlightObject.Instance().highlightedGrid)
 						{
 							return;
 						}
-						SGHighlightObject.Instance().GridSelected(intVector.x, intVector.y);
+						SGHighlightObject.Instance().GridSelected(clickedCell.x, clickedCell.y);
 					}
-					Vector3[] path = this.SceneOwner.FindPath(intVector2.x, intVector2.y, intVector.x, intVector.y, unit.DisableMoveGridHeight, this.mWalkableGrids);
+					Vector3[] path = this.SceneOwner.FindPath(unitCell.x, unitCell.y, clickedCell.x, clickedCell.y, unit.DisableMoveGridHeight, this.mWalkableGrids);
 					if (path != null)
 					{
 						// The path's first point becomes the unit's actual position, so the move
@@ -388,16 +388,16 @@ namespace SRPG
 						this.mRouteSet = true;
 						this.mTargetSet = false;
 						this.mGridSnapping = false;
-						this.mDestX = intVector.x;
-						this.mDestY = intVector.y;
+						this.mDestX = clickedCell.x;
+						this.mDestY = clickedCell.y;
 					}
 				}
 			}
 
 			private void UpdateBlockMarker()
 			{
-				IntVector2 intVector = this.SceneOwner.CalcCoord(this.mController.CenterPosition);
-				Grid grid = this.SceneOwner.mBattle.CurrentMap[intVector.x, intVector.y];
+				IntVector2 cell = this.SceneOwner.CalcCoord(this.mController.CenterPosition);
+				Grid grid = this.SceneOwner.mBattle.CurrentMap[cell.x, cell.y];
 				this.SceneOwner.mDisplayBlockedGridMarker = (grid == null || !this.SceneOwner.mBattle.CheckMove(this.mController.Unit, grid));
 			}
 
@@ -595,17 +595,15 @@ namespace SRPG
 						this.mTargetSet = false;
 						this.mGridSnapping = false;
 						this.mController.StopRunning();
-						Vector3 position2 = this.mController.CenterPosition;
-						IntVector2 intVector = this.SceneOwner.CalcCoord(position2);
-						this.mDestX = intVector.x;
-						this.mDestY = intVector.y;
+						IntVector2 standingCell = this.SceneOwner.CalcCoord(this.mController.CenterPosition);
+						this.mDestX = standingCell.x;
+						this.mDestY = standingCell.y;
 						this.mBasePos.x = this.mDestX + 0.5f;
 						this.mBasePos.y = this.mDestY + 0.5f;
 					}
 					this.UpdateBlockMarker();
-					Vector3 position3 = this.mController.CenterPosition;
-					IntVector2 intVector2 = this.SceneOwner.CalcCoord(position3);
-					this.SceneOwner.SendInputGridXY(this.SceneOwner.Battle.CurrentUnit, intVector2.x, intVector2.y, this.SceneOwner.Battle.CurrentUnit.Direction);
+					IntVector2 currentCell = this.SceneOwner.CalcCoord(this.mController.CenterPosition);
+					this.SceneOwner.SendInputGridXY(this.SceneOwner.Battle.CurrentUnit, currentCell.x, currentCell.y, this.SceneOwner.Battle.CurrentUnit.Direction);
 					this.SceneOwner.SendInputMove(this.SceneOwner.Battle.CurrentUnit, this.mController);
 					return;
 				}
