@@ -618,8 +618,8 @@ namespace SRPG
 					// (1, 0.5) gives atan2 ≈ 26.6°, and floor((26.6 + 22.5) / 45) * 45 = 45°, so
 					// the step is (+1, +1).
 					angle = Mathf.Floor((angle + 22.5f) / 45f) * 45f;
-					float cos = Mathf.Cos(angle * 0.0174532924f);
-					float sin = Mathf.Sin(angle * 0.0174532924f);
+					float cos = Mathf.Cos(angle * Mathf.Deg2Rad);
+					float sin = Mathf.Sin(angle * Mathf.Deg2Rad);
 					// The 0.0001 threshold is needed because cos(90°) is not exactly zero in
 					// float, and Mathf.Sign returns 1 for zero. Without it, a straight step would
 					// turn into a diagonal one.
