@@ -36,8 +36,8 @@ namespace SRPG
 			/// </summary>
 			private MultiPlayContinueRequest SendMultiPlayContinueRequest(SceneBattle self, bool flag, List<int> units, int seed, long btlid)
 			{
-				var rinst = PunMonoSingleton<MyPhoton>.Instance;
-				var player = rinst.GetMyPlayer();
+				var photon = PunMonoSingleton<MyPhoton>.Instance;
+				var player = photon.GetMyPlayer();
 				if (player == null)
 					return null;
 
@@ -63,7 +63,7 @@ namespace SRPG
 				// Continue is sent as 1 and retreat as 0. The receiving loop treats any non-zero
 				// uid as continue.
 				var sendmsg = self.CreateMultiPlayInputList(SceneBattle.EMultiPlayRecvDataHeader.CONTINUE, flag ? 1 : 0, messages);
-				rinst.SendRoomMessage(true, sendmsg, MyPhoton.SEND_TYPE.Normal);
+				photon.SendRoomMessage(true, sendmsg, MyPhoton.SEND_TYPE.Normal);
 				var ret = new MultiPlayContinueRequest();
 				ret.playerID = player.playerID;
 				ret.flag = flag;
