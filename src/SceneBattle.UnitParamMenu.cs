@@ -100,21 +100,19 @@ namespace SRPG
                             {
                                 // status holds the unit's base values and currentStatus holds the
                                 // values after modifiers. Throughout this dump, a value is shown
-                                // as "base > current" only when the two differ after truncation to
-                                // int, and as the current value alone otherwise.
+                                // as "base > current" only when the two differ, and as the current
+                                // value alone otherwise.
                                 BaseStatus status = unit.UnitData.Status;
                                 BaseStatus currentStatus = unit.CurrentStatus;
                                 string text = unit.UnitName + "Lv" + unit.Lv + "\n";
                                 text = (text + "\n charge time:" + unit.ChargeTime) + "\n casting time:" + unit.CastTime;
-                                // The values are compared as ints, so a change smaller than one
-                                // whole unit does not produce the "base >" prefix.
-                                text = (text + "\n \n [basic parameters]") + "\n MonoOsamu:" + (((int)status.param.atk != (int)currentStatus.param.atk) ? (status.param.atk + " > ") : string.Empty) + currentStatus.param.atk;
-                                text = (text + "\n Monobo:" + (((int)status.param.def != (int)currentStatus.param.def) ? (status.param.def + " > ") : string.Empty) + currentStatus.param.def) + "\n MaOsamu:" + (((int)status.param.mag != (int)currentStatus.param.mag) ? (status.param.mag + " > ") : string.Empty) + currentStatus.param.mag;
-                                text = (text + "\n Mabo:" + (((int)status.param.mnd != (int)currentStatus.param.mnd) ? (status.param.mnd + " > ") : string.Empty) + currentStatus.param.mnd) + "\n dexterity:" + (((int)status.param.dex != (int)currentStatus.param.dex) ? (status.param.dex + " > ") : string.Empty) + currentStatus.param.dex;
-                                text = (text + "\n Motosoku of:" + (((int)status.param.spd != (int)currentStatus.param.spd) ? (status.param.spd + " > ") : string.Empty) + currentStatus.param.spd) + "\n chestnut:" + (((int)status.param.cri != (int)currentStatus.param.cri) ? (status.param.cri + " > ") : string.Empty) + currentStatus.param.cri;
-                                text = (text + "\n good luck:" + (((int)status.param.luk != (int)currentStatus.param.luk) ? (status.param.luk + " > ") : string.Empty) + currentStatus.param.luk) + "\n Jump to:" + (((int)status.param.mov != (int)currentStatus.param.mov) ? (status.param.mov + " > ") : string.Empty) + currentStatus.param.mov;
-                                text = (text + "\n move height difference:" + (((int)status.param.jmp != (int)currentStatus.param.jmp) ? (status.param.jmp + " > ") : string.Empty) + currentStatus.param.jmp) + "\n range:" + (((int)status[BattleBonus.EffectRange] != (int)currentStatus[BattleBonus.EffectRange]) ? (status[BattleBonus.EffectRange] + " > ") : string.Empty) + currentStatus[BattleBonus.EffectRange];
-                                text = (text + "\n hit factor correction:" + (((int)status[BattleBonus.HitRate] != (int)currentStatus[BattleBonus.HitRate]) ? (status[BattleBonus.HitRate] + " > ") : string.Empty) + currentStatus[BattleBonus.HitRate]) + "\n avoidance factor correction:" + (((int)status[BattleBonus.AvoidRate] != (int)currentStatus[BattleBonus.AvoidRate]) ? (status[BattleBonus.AvoidRate] + " > ") : string.Empty) + currentStatus[BattleBonus.AvoidRate];
+                                text = (text + "\n \n [basic parameters]") + "\n MonoOsamu:" + ((status.param.atk != currentStatus.param.atk) ? (status.param.atk + " > ") : string.Empty) + currentStatus.param.atk;
+                                text = (text + "\n Monobo:" + ((status.param.def != currentStatus.param.def) ? (status.param.def + " > ") : string.Empty) + currentStatus.param.def) + "\n MaOsamu:" + ((status.param.mag != currentStatus.param.mag) ? (status.param.mag + " > ") : string.Empty) + currentStatus.param.mag;
+                                text = (text + "\n Mabo:" + ((status.param.mnd != currentStatus.param.mnd) ? (status.param.mnd + " > ") : string.Empty) + currentStatus.param.mnd) + "\n dexterity:" + ((status.param.dex != currentStatus.param.dex) ? (status.param.dex + " > ") : string.Empty) + currentStatus.param.dex;
+                                text = (text + "\n Motosoku of:" + ((status.param.spd != currentStatus.param.spd) ? (status.param.spd + " > ") : string.Empty) + currentStatus.param.spd) + "\n chestnut:" + ((status.param.cri != currentStatus.param.cri) ? (status.param.cri + " > ") : string.Empty) + currentStatus.param.cri;
+                                text = (text + "\n good luck:" + ((status.param.luk != currentStatus.param.luk) ? (status.param.luk + " > ") : string.Empty) + currentStatus.param.luk) + "\n Jump to:" + ((status.param.mov != currentStatus.param.mov) ? (status.param.mov + " > ") : string.Empty) + currentStatus.param.mov;
+                                text = (text + "\n move height difference:" + ((status.param.jmp != currentStatus.param.jmp) ? (status.param.jmp + " > ") : string.Empty) + currentStatus.param.jmp) + "\n range:" + ((status[BattleBonus.EffectRange] != currentStatus[BattleBonus.EffectRange]) ? (status[BattleBonus.EffectRange] + " > ") : string.Empty) + currentStatus[BattleBonus.EffectRange];
+                                text = (text + "\n hit factor correction:" + ((status[BattleBonus.HitRate] != currentStatus[BattleBonus.HitRate]) ? (status[BattleBonus.HitRate] + " > ") : string.Empty) + currentStatus[BattleBonus.HitRate]) + "\n avoidance factor correction:" + ((status[BattleBonus.AvoidRate] != currentStatus[BattleBonus.AvoidRate]) ? (status[BattleBonus.AvoidRate] + " > ") : string.Empty) + currentStatus[BattleBonus.AvoidRate];
                                 // The job's base avoid rate is shown on its own, with no
                                 // base-versus-current comparison.
                                 text = (text + "\n job avoidance factor correction:" + unit.GetBaseAvoidRate()) + "\n \n [attribute parameters]";
@@ -124,111 +122,111 @@ namespace SRPG
                                 // > 0".
                                 if (currentStatus.element_assist.fire != 0)
                                 {
-                                    text = text + "\n fire:" + (((int)status.element_assist.fire != (int)currentStatus.element_assist.fire) ? (status.element_assist.fire.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.fire.ToString() + "％";
+                                    text = text + "\n fire:" + ((status.element_assist.fire != currentStatus.element_assist.fire) ? (status.element_assist.fire.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.fire.ToString() + "％";
                                 }
                                 if (currentStatus.element_assist.water != 0)
                                 {
-                                    text = text + "\n Water:" + (((int)status.element_assist.water != (int)currentStatus.element_assist.water) ? (status.element_assist.water.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.water.ToString() + "％";
+                                    text = text + "\n Water:" + ((status.element_assist.water != currentStatus.element_assist.water) ? (status.element_assist.water.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.water.ToString() + "％";
                                 }
                                 if (currentStatus.element_assist.wind != 0)
                                 {
-                                    text = text + "\n style:" + (((int)status.element_assist.wind != (int)currentStatus.element_assist.wind) ? (status.element_assist.wind.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.wind.ToString() + "％";
+                                    text = text + "\n style:" + ((status.element_assist.wind != currentStatus.element_assist.wind) ? (status.element_assist.wind.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.wind.ToString() + "％";
                                 }
                                 if (currentStatus.element_assist.thunder != 0)
                                 {
-                                    text = text + "\n thunder:" + (((int)status.element_assist.thunder != (int)currentStatus.element_assist.thunder) ? (status.element_assist.thunder.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.thunder.ToString() + "％";
+                                    text = text + "\n thunder:" + ((status.element_assist.thunder != currentStatus.element_assist.thunder) ? (status.element_assist.thunder.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.thunder.ToString() + "％";
                                 }
                                 if (currentStatus.element_assist.shine != 0)
                                 {
-                                    text = text + "\n light:" + (((int)status.element_assist.shine != (int)currentStatus.element_assist.shine) ? (status.element_assist.shine.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.shine.ToString() + "％";
+                                    text = text + "\n light:" + ((status.element_assist.shine != currentStatus.element_assist.shine) ? (status.element_assist.shine.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.shine.ToString() + "％";
                                 }
                                 if (currentStatus.element_assist.dark != 0)
                                 {
-                                    text = text + "\n darkness:" + (((int)status.element_assist.dark != (int)currentStatus.element_assist.dark) ? (status.element_assist.dark.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.dark.ToString() + "％";
+                                    text = text + "\n darkness:" + ((status.element_assist.dark != currentStatus.element_assist.dark) ? (status.element_assist.dark.ToString() + "％ > ") : string.Empty) + currentStatus.element_assist.dark.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.poison != 0)
                                 {
-                                    text = text + "\n poison:" + (((int)status.enchant_assist.poison != (int)currentStatus.enchant_assist.poison) ? (status.enchant_assist.poison.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.poison.ToString() + "％";
+                                    text = text + "\n poison:" + ((status.enchant_assist.poison != currentStatus.enchant_assist.poison) ? (status.enchant_assist.poison.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.poison.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.paralyse != 0)
                                 {
-                                    text = text + "\n paralysis:" + (((int)status.enchant_assist.paralyse != (int)currentStatus.enchant_assist.paralyse) ? (status.enchant_assist.paralyse.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.paralyse.ToString() + "％";
+                                    text = text + "\n paralysis:" + ((status.enchant_assist.paralyse != currentStatus.enchant_assist.paralyse) ? (status.enchant_assist.paralyse.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.paralyse.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.stun != 0)
                                 {
-                                    text = text + "\n Stan:" + (((int)status.enchant_assist.stun != (int)currentStatus.enchant_assist.stun) ? (status.enchant_assist.stun.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.stun.ToString() + "％";
+                                    text = text + "\n Stan:" + ((status.enchant_assist.stun != currentStatus.enchant_assist.stun) ? (status.enchant_assist.stun.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.stun.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.sleep != 0)
                                 {
-                                    text = text + "\n sleep:" + (((int)status.enchant_assist.sleep != (int)currentStatus.enchant_assist.sleep) ? (status.enchant_assist.sleep.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.sleep.ToString() + "％";
+                                    text = text + "\n sleep:" + ((status.enchant_assist.sleep != currentStatus.enchant_assist.sleep) ? (status.enchant_assist.sleep.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.sleep.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.charm != 0)
                                 {
-                                    text = text + "\n fascinated:" + (((int)status.enchant_assist.charm != (int)currentStatus.enchant_assist.charm) ? (status.enchant_assist.charm.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.charm.ToString() + "％";
+                                    text = text + "\n fascinated:" + ((status.enchant_assist.charm != currentStatus.enchant_assist.charm) ? (status.enchant_assist.charm.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.charm.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.stone != 0)
                                 {
-                                    text = text + "\n Petrochemical:" + (((int)status.enchant_assist.stone != (int)currentStatus.enchant_assist.stone) ? (status.enchant_assist.stone.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.stone.ToString() + "％";
+                                    text = text + "\n Petrochemical:" + ((status.enchant_assist.stone != currentStatus.enchant_assist.stone) ? (status.enchant_assist.stone.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.stone.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.blind != 0)
                                 {
-                                    text = text + "\n darkness:" + (((int)status.enchant_assist.blind != (int)currentStatus.enchant_assist.blind) ? (status.enchant_assist.blind.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.blind.ToString() + "％";
+                                    text = text + "\n darkness:" + ((status.enchant_assist.blind != currentStatus.enchant_assist.blind) ? (status.enchant_assist.blind.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.blind.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.notskl != 0)
                                 {
-                                    text = text + "\n silence:" + (((int)status.enchant_assist.notskl != (int)currentStatus.enchant_assist.notskl) ? (status.enchant_assist.notskl.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.notskl.ToString() + "％";
+                                    text = text + "\n silence:" + ((status.enchant_assist.notskl != currentStatus.enchant_assist.notskl) ? (status.enchant_assist.notskl.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.notskl.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.notmov != 0)
                                 {
-                                    text = text + "\n movement ban:" + (((int)status.enchant_assist.notmov != (int)currentStatus.enchant_assist.notmov) ? (status.enchant_assist.notmov.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.notmov.ToString() + "％";
+                                    text = text + "\n movement ban:" + ((status.enchant_assist.notmov != currentStatus.enchant_assist.notmov) ? (status.enchant_assist.notmov.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.notmov.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.notatk != 0)
                                 {
-                                    text = text + "\n attack ban:" + (((int)status.enchant_assist.notatk != (int)currentStatus.enchant_assist.notatk) ? (status.enchant_assist.notatk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.notatk.ToString() + "％";
+                                    text = text + "\n attack ban:" + ((status.enchant_assist.notatk != currentStatus.enchant_assist.notatk) ? (status.enchant_assist.notatk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.notatk.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.zombie != 0)
                                 {
-                                    text = text + "\n zombie:" + (((int)status.enchant_assist.zombie != (int)currentStatus.enchant_assist.zombie) ? (status.enchant_assist.zombie.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.zombie.ToString() + "％";
+                                    text = text + "\n zombie:" + ((status.enchant_assist.zombie != currentStatus.enchant_assist.zombie) ? (status.enchant_assist.zombie.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.zombie.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.death != 0)
                                 {
-                                    text = text + "Sentence of \n death:" + (((int)status.enchant_assist.death != (int)currentStatus.enchant_assist.death) ? (status.enchant_assist.death.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.death.ToString() + "％";
+                                    text = text + "Sentence of \n death:" + ((status.enchant_assist.death != currentStatus.enchant_assist.death) ? (status.enchant_assist.death.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.death.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.berserk != 0)
                                 {
-                                    text = text + "\n Kyoka:" + (((int)status.enchant_assist.berserk != (int)currentStatus.enchant_assist.berserk) ? (status.enchant_assist.berserk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.berserk.ToString() + "％";
+                                    text = text + "\n Kyoka:" + ((status.enchant_assist.berserk != currentStatus.enchant_assist.berserk) ? (status.enchant_assist.berserk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.berserk.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.resist_buff != 0)
                                 {
-                                    text = text + "\n buff invalid:" + (((int)status.enchant_assist.resist_buff != (int)currentStatus.enchant_assist.resist_buff) ? (status.enchant_assist.resist_buff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.resist_buff.ToString() + "％";
+                                    text = text + "\n buff invalid:" + ((status.enchant_assist.resist_buff != currentStatus.enchant_assist.resist_buff) ? (status.enchant_assist.resist_buff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.resist_buff.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.resist_debuff != 0)
                                 {
-                                    text = text + "\n debuff invalid:" + (((int)status.enchant_assist.resist_debuff != (int)currentStatus.enchant_assist.resist_debuff) ? (status.enchant_assist.resist_debuff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.resist_debuff.ToString() + "％";
+                                    text = text + "\n debuff invalid:" + ((status.enchant_assist.resist_debuff != currentStatus.enchant_assist.resist_debuff) ? (status.enchant_assist.resist_debuff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.resist_debuff.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.stop != 0)
                                 {
-                                    text = text + "\n stop:" + (((int)status.enchant_assist.stop != (int)currentStatus.enchant_assist.stop) ? (status.enchant_assist.stop.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.stop.ToString() + "％";
+                                    text = text + "\n stop:" + ((status.enchant_assist.stop != currentStatus.enchant_assist.stop) ? (status.enchant_assist.stop.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.stop.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.fast != 0)
                                 {
-                                    text = text + "\n clock up:" + (((int)status.enchant_assist.fast != (int)currentStatus.enchant_assist.fast) ? (status.enchant_assist.fast.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.fast.ToString() + "％";
+                                    text = text + "\n clock up:" + ((status.enchant_assist.fast != currentStatus.enchant_assist.fast) ? (status.enchant_assist.fast.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.fast.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.slow != 0)
                                 {
-                                    text = text + "\n clock down:" + (((int)status.enchant_assist.slow != (int)currentStatus.enchant_assist.slow) ? (status.enchant_assist.slow.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.slow.ToString() + "％";
+                                    text = text + "\n clock down:" + ((status.enchant_assist.slow != currentStatus.enchant_assist.slow) ? (status.enchant_assist.slow.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.slow.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.auto_heal != 0)
                                 {
-                                    text = text + "\n automatic recovery:" + (((int)status.enchant_assist.auto_heal != (int)currentStatus.enchant_assist.auto_heal) ? (status.enchant_assist.auto_heal.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.auto_heal.ToString() + "％";
+                                    text = text + "\n automatic recovery:" + ((status.enchant_assist.auto_heal != currentStatus.enchant_assist.auto_heal) ? (status.enchant_assist.auto_heal.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.auto_heal.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.donsoku != 0)
                                 {
-                                    text = text + "\n Don'ashi:" + (((int)status.enchant_assist.donsoku != (int)currentStatus.enchant_assist.donsoku) ? (status.enchant_assist.donsoku.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.donsoku.ToString() + "％";
+                                    text = text + "\n Don'ashi:" + ((status.enchant_assist.donsoku != currentStatus.enchant_assist.donsoku) ? (status.enchant_assist.donsoku.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.donsoku.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_assist.rage != 0)
                                 {
-                                    text = text + "\n Rage:" + (((int)status.enchant_assist.rage != (int)currentStatus.enchant_assist.rage) ? (status.enchant_assist.rage.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.rage.ToString() + "％";
+                                    text = text + "\n Rage:" + ((status.enchant_assist.rage != currentStatus.enchant_assist.rage) ? (status.enchant_assist.rage.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_assist.rage.ToString() + "％";
                                 }
                                 // The resistance section follows the same rules as the assist
                                 // section above: lines are skipped when zero, and the base value
@@ -236,164 +234,164 @@ namespace SRPG
                                 text = text + "\n \n [tolerance parameter]";
                                 if (currentStatus.element_resist.fire != 0)
                                 {
-                                    text = text + "\n fire:" + (((int)status.element_resist.fire != (int)currentStatus.element_resist.fire) ? (status.element_resist.fire.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.fire.ToString() + "％";
+                                    text = text + "\n fire:" + ((status.element_resist.fire != currentStatus.element_resist.fire) ? (status.element_resist.fire.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.fire.ToString() + "％";
                                 }
                                 if (currentStatus.element_resist.water != 0)
                                 {
-                                    text = text + "\n Water:" + (((int)status.element_resist.water != (int)currentStatus.element_resist.water) ? (status.element_resist.water.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.water.ToString() + "％";
+                                    text = text + "\n Water:" + ((status.element_resist.water != currentStatus.element_resist.water) ? (status.element_resist.water.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.water.ToString() + "％";
                                 }
                                 if (currentStatus.element_resist.wind != 0)
                                 {
-                                    text = text + "\n style:" + (((int)status.element_resist.wind != (int)currentStatus.element_resist.wind) ? (status.element_resist.wind.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.wind.ToString() + "％";
+                                    text = text + "\n style:" + ((status.element_resist.wind != currentStatus.element_resist.wind) ? (status.element_resist.wind.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.wind.ToString() + "％";
                                 }
                                 if (currentStatus.element_resist.thunder != 0)
                                 {
-                                    text = text + "\n thunder:" + (((int)status.element_resist.thunder != (int)currentStatus.element_resist.thunder) ? (status.element_resist.thunder.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.thunder.ToString() + "％";
+                                    text = text + "\n thunder:" + ((status.element_resist.thunder != currentStatus.element_resist.thunder) ? (status.element_resist.thunder.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.thunder.ToString() + "％";
                                 }
                                 if (currentStatus.element_resist.shine != 0)
                                 {
-                                    text = text + "\n light:" + (((int)status.element_resist.shine != (int)currentStatus.element_resist.shine) ? (status.element_resist.shine.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.shine.ToString() + "％";
+                                    text = text + "\n light:" + ((status.element_resist.shine != currentStatus.element_resist.shine) ? (status.element_resist.shine.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.shine.ToString() + "％";
                                 }
                                 if (currentStatus.element_resist.dark != 0)
                                 {
-                                    text = text + "\n darkness:" + (((int)status.element_resist.dark != (int)currentStatus.element_resist.dark) ? (status.element_resist.dark.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.dark.ToString() + "％";
+                                    text = text + "\n darkness:" + ((status.element_resist.dark != currentStatus.element_resist.dark) ? (status.element_resist.dark.ToString() + "％ > ") : string.Empty) + currentStatus.element_resist.dark.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.poison != 0)
                                 {
-                                    text = text + "\n poison:" + (((int)status.enchant_resist.poison != (int)currentStatus.enchant_resist.poison) ? (status.enchant_resist.poison.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.poison.ToString() + "％";
+                                    text = text + "\n poison:" + ((status.enchant_resist.poison != currentStatus.enchant_resist.poison) ? (status.enchant_resist.poison.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.poison.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.paralyse != 0)
                                 {
-                                    text = text + "\n paralysis:" + (((int)status.enchant_resist.paralyse != (int)currentStatus.enchant_resist.paralyse) ? (status.enchant_resist.paralyse.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.paralyse.ToString() + "％";
+                                    text = text + "\n paralysis:" + ((status.enchant_resist.paralyse != currentStatus.enchant_resist.paralyse) ? (status.enchant_resist.paralyse.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.paralyse.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.stun != 0)
                                 {
-                                    text = text + "\n Stan:" + (((int)status.enchant_resist.stun != (int)currentStatus.enchant_resist.stun) ? (status.enchant_resist.stun.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.stun.ToString() + "％";
+                                    text = text + "\n Stan:" + ((status.enchant_resist.stun != currentStatus.enchant_resist.stun) ? (status.enchant_resist.stun.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.stun.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.sleep != 0)
                                 {
-                                    text = text + "\n sleep:" + (((int)status.enchant_resist.sleep != (int)currentStatus.enchant_resist.sleep) ? (status.enchant_resist.sleep.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.sleep.ToString() + "％";
+                                    text = text + "\n sleep:" + ((status.enchant_resist.sleep != currentStatus.enchant_resist.sleep) ? (status.enchant_resist.sleep.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.sleep.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.charm != 0)
                                 {
-                                    text = text + "\n fascinated:" + (((int)status.enchant_resist.charm != (int)currentStatus.enchant_resist.charm) ? (status.enchant_resist.charm.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.charm.ToString() + "％";
+                                    text = text + "\n fascinated:" + ((status.enchant_resist.charm != currentStatus.enchant_resist.charm) ? (status.enchant_resist.charm.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.charm.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.stone != 0)
                                 {
-                                    text = text + "\n Petrochemical:" + (((int)status.enchant_resist.stone != (int)currentStatus.enchant_resist.stone) ? (status.enchant_resist.stone.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.stone.ToString() + "％";
+                                    text = text + "\n Petrochemical:" + ((status.enchant_resist.stone != currentStatus.enchant_resist.stone) ? (status.enchant_resist.stone.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.stone.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.blind != 0)
                                 {
-                                    text = text + "\n darkness:" + (((int)status.enchant_resist.blind != (int)currentStatus.enchant_resist.blind) ? (status.enchant_resist.blind.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.blind.ToString() + "％";
+                                    text = text + "\n darkness:" + ((status.enchant_resist.blind != currentStatus.enchant_resist.blind) ? (status.enchant_resist.blind.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.blind.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.notskl != 0)
                                 {
-                                    text = text + "\n silence:" + (((int)status.enchant_resist.notskl != (int)currentStatus.enchant_resist.notskl) ? (status.enchant_resist.notskl.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.notskl.ToString() + "％";
+                                    text = text + "\n silence:" + ((status.enchant_resist.notskl != currentStatus.enchant_resist.notskl) ? (status.enchant_resist.notskl.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.notskl.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.notmov != 0)
                                 {
-                                    text = text + "\n movement ban:" + (((int)status.enchant_resist.notmov != (int)currentStatus.enchant_resist.notmov) ? (status.enchant_resist.notmov.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.notmov.ToString() + "％";
+                                    text = text + "\n movement ban:" + ((status.enchant_resist.notmov != currentStatus.enchant_resist.notmov) ? (status.enchant_resist.notmov.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.notmov.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.notatk != 0)
                                 {
-                                    text = text + "\n attack ban:" + (((int)status.enchant_resist.notatk != (int)currentStatus.enchant_resist.notatk) ? (status.enchant_resist.notatk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.notatk.ToString() + "％";
+                                    text = text + "\n attack ban:" + ((status.enchant_resist.notatk != currentStatus.enchant_resist.notatk) ? (status.enchant_resist.notatk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.notatk.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.death != 0)
                                 {
-                                    text = text + "Sentence of \n death:" + (((int)status.enchant_resist.death != (int)currentStatus.enchant_resist.death) ? (status.enchant_resist.death.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.death.ToString() + "％";
+                                    text = text + "Sentence of \n death:" + ((status.enchant_resist.death != currentStatus.enchant_resist.death) ? (status.enchant_resist.death.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.death.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.berserk != 0)
                                 {
-                                    text = text + "\n Kyoka:" + (((int)status.enchant_resist.berserk != (int)currentStatus.enchant_resist.berserk) ? (status.enchant_resist.berserk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.berserk.ToString() + "％";
+                                    text = text + "\n Kyoka:" + ((status.enchant_resist.berserk != currentStatus.enchant_resist.berserk) ? (status.enchant_resist.berserk.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.berserk.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.resist_buff != 0)
                                 {
-                                    text = text + "\n buff invalid:" + (((int)status.enchant_resist.resist_buff != (int)currentStatus.enchant_resist.resist_buff) ? (status.enchant_resist.resist_buff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.resist_buff.ToString() + "％";
+                                    text = text + "\n buff invalid:" + ((status.enchant_resist.resist_buff != currentStatus.enchant_resist.resist_buff) ? (status.enchant_resist.resist_buff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.resist_buff.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.resist_debuff != 0)
                                 {
-                                    text = text + "\n debuff invalid:" + (((int)status.enchant_resist.resist_debuff != (int)currentStatus.enchant_resist.resist_debuff) ? (status.enchant_resist.resist_debuff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.resist_debuff.ToString() + "％";
+                                    text = text + "\n debuff invalid:" + ((status.enchant_resist.resist_debuff != currentStatus.enchant_resist.resist_debuff) ? (status.enchant_resist.resist_debuff.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.resist_debuff.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.stop != 0)
                                 {
-                                    text = text + "\n stop:" + (((int)status.enchant_resist.stop != (int)currentStatus.enchant_resist.stop) ? (status.enchant_resist.stop.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.stop.ToString() + "％";
+                                    text = text + "\n stop:" + ((status.enchant_resist.stop != currentStatus.enchant_resist.stop) ? (status.enchant_resist.stop.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.stop.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.fast != 0)
                                 {
-                                    text = text + "\n clock up:" + (((int)status.enchant_resist.fast != (int)currentStatus.enchant_resist.fast) ? (status.enchant_resist.fast.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.fast.ToString() + "％";
+                                    text = text + "\n clock up:" + ((status.enchant_resist.fast != currentStatus.enchant_resist.fast) ? (status.enchant_resist.fast.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.fast.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.slow != 0)
                                 {
-                                    text = text + "\n clock down:" + (((int)status.enchant_resist.slow != (int)currentStatus.enchant_resist.slow) ? (status.enchant_resist.slow.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.slow.ToString() + "％";
+                                    text = text + "\n clock down:" + ((status.enchant_resist.slow != currentStatus.enchant_resist.slow) ? (status.enchant_resist.slow.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.slow.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.auto_heal != 0)
                                 {
-                                    text = text + "\n automatic recovery:" + (((int)status.enchant_resist.auto_heal != (int)currentStatus.enchant_resist.auto_heal) ? (status.enchant_resist.auto_heal.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.auto_heal.ToString() + "％";
+                                    text = text + "\n automatic recovery:" + ((status.enchant_resist.auto_heal != currentStatus.enchant_resist.auto_heal) ? (status.enchant_resist.auto_heal.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.auto_heal.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.donsoku != 0)
                                 {
-                                    text = text + "\n Don'ashi:" + (((int)status.enchant_resist.donsoku != (int)currentStatus.enchant_resist.donsoku) ? (status.enchant_resist.donsoku.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.donsoku.ToString() + "％";
+                                    text = text + "\n Don'ashi:" + ((status.enchant_resist.donsoku != currentStatus.enchant_resist.donsoku) ? (status.enchant_resist.donsoku.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.donsoku.ToString() + "％";
                                 }
                                 if (currentStatus.enchant_resist.rage != 0)
                                 {
-                                    text = text + "\n Rage:" + (((int)status.enchant_resist.rage != (int)currentStatus.enchant_resist.rage) ? (status.enchant_resist.rage.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.rage.ToString() + "％";
+                                    text = text + "\n Rage:" + ((status.enchant_resist.rage != currentStatus.enchant_resist.rage) ? (status.enchant_resist.rage.ToString() + "％ > ") : string.Empty) + currentStatus.enchant_resist.rage.ToString() + "％";
                                 }
                                 // Combat bonuses are read through the BattleBonus indexer and are
                                 // also hidden when the current value is zero.
                                 text = text + "\n \n [combat bonus]";
                                 if (currentStatus[BattleBonus.HitRate] != 0)
                                 {
-                                    text = text + "\n hit rate:" + (((int)status[BattleBonus.HitRate] != (int)currentStatus[BattleBonus.HitRate]) ? (status[BattleBonus.HitRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.HitRate] + "％";
+                                    text = text + "\n hit rate:" + ((status[BattleBonus.HitRate] != currentStatus[BattleBonus.HitRate]) ? (status[BattleBonus.HitRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.HitRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.AvoidRate] != 0)
                                 {
-                                    text = text + "\n evasion rate:" + (((int)status[BattleBonus.AvoidRate] != (int)currentStatus[BattleBonus.AvoidRate]) ? (status[BattleBonus.AvoidRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.AvoidRate] + "％";
+                                    text = text + "\n evasion rate:" + ((status[BattleBonus.AvoidRate] != currentStatus[BattleBonus.AvoidRate]) ? (status[BattleBonus.AvoidRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.AvoidRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.CriticalRate] != 0)
                                 {
-                                    text = text + "\n critical rate:" + (((int)status[BattleBonus.CriticalRate] != (int)currentStatus[BattleBonus.CriticalRate]) ? (status[BattleBonus.CriticalRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.CriticalRate] + "％";
+                                    text = text + "\n critical rate:" + ((status[BattleBonus.CriticalRate] != currentStatus[BattleBonus.CriticalRate]) ? (status[BattleBonus.CriticalRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.CriticalRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.SlashAttack] != 0)
                                 {
-                                    text = text + "\n slashing bonus:" + (((int)status[BattleBonus.SlashAttack] != (int)currentStatus[BattleBonus.SlashAttack]) ? (status[BattleBonus.SlashAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.SlashAttack] + "％";
+                                    text = text + "\n slashing bonus:" + ((status[BattleBonus.SlashAttack] != currentStatus[BattleBonus.SlashAttack]) ? (status[BattleBonus.SlashAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.SlashAttack] + "％";
                                 }
                                 if (currentStatus[BattleBonus.PierceAttack] != 0)
                                 {
-                                    text = text + "\n piercing bonus:" + (((int)status[BattleBonus.PierceAttack] != (int)currentStatus[BattleBonus.PierceAttack]) ? (status[BattleBonus.PierceAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.PierceAttack] + "％";
+                                    text = text + "\n piercing bonus:" + ((status[BattleBonus.PierceAttack] != currentStatus[BattleBonus.PierceAttack]) ? (status[BattleBonus.PierceAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.PierceAttack] + "％";
                                 }
                                 if (currentStatus[BattleBonus.BlowAttack] != 0)
                                 {
-                                    text = text + "\n blow bonus:" + (((int)status[BattleBonus.BlowAttack] != (int)currentStatus[BattleBonus.BlowAttack]) ? (status[BattleBonus.BlowAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.BlowAttack] + "％";
+                                    text = text + "\n blow bonus:" + ((status[BattleBonus.BlowAttack] != currentStatus[BattleBonus.BlowAttack]) ? (status[BattleBonus.BlowAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.BlowAttack] + "％";
                                 }
                                 if (currentStatus[BattleBonus.ShotAttack] != 0)
                                 {
-                                    text = text + "\n shooting bonus:" + (((int)status[BattleBonus.ShotAttack] != (int)currentStatus[BattleBonus.ShotAttack]) ? (status[BattleBonus.ShotAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.ShotAttack] + "％";
+                                    text = text + "\n shooting bonus:" + ((status[BattleBonus.ShotAttack] != currentStatus[BattleBonus.ShotAttack]) ? (status[BattleBonus.ShotAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.ShotAttack] + "％";
                                 }
                                 if (currentStatus[BattleBonus.MagicAttack] != 0)
                                 {
-                                    text = text + "\n magic bonus:" + (((int)status[BattleBonus.MagicAttack] != (int)currentStatus[BattleBonus.MagicAttack]) ? (status[BattleBonus.MagicAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.MagicAttack] + "％";
+                                    text = text + "\n magic bonus:" + ((status[BattleBonus.MagicAttack] != currentStatus[BattleBonus.MagicAttack]) ? (status[BattleBonus.MagicAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.MagicAttack] + "％";
                                 }
                                 if (currentStatus[BattleBonus.ReactionAttack] != 0)
                                 {
-                                    text = text + "\n counterattack bonus:" + (((int)status[BattleBonus.ReactionAttack] != (int)currentStatus[BattleBonus.ReactionAttack]) ? (status[BattleBonus.ReactionAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.ReactionAttack] + "％";
+                                    text = text + "\n counterattack bonus:" + ((status[BattleBonus.ReactionAttack] != currentStatus[BattleBonus.ReactionAttack]) ? (status[BattleBonus.ReactionAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.ReactionAttack] + "％";
                                 }
                                 if (currentStatus[BattleBonus.JumpAttack] != 0)
                                 {
-                                    text = text + "\n leap Bonus:" + (((int)status[BattleBonus.JumpAttack] != (int)currentStatus[BattleBonus.JumpAttack]) ? (status[BattleBonus.JumpAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.JumpAttack] + "％";
+                                    text = text + "\n leap Bonus:" + ((status[BattleBonus.JumpAttack] != currentStatus[BattleBonus.JumpAttack]) ? (status[BattleBonus.JumpAttack] + "％ > ") : string.Empty) + currentStatus[BattleBonus.JumpAttack] + "％";
                                 }
                                 if (currentStatus[BattleBonus.UsedJewelRate] != 0)
                                 {
-                                    text = text + "\n consumption Jewel:" + (((int)status[BattleBonus.UsedJewelRate] != (int)currentStatus[BattleBonus.UsedJewelRate]) ? (status[BattleBonus.UsedJewelRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.UsedJewelRate] + "％";
+                                    text = text + "\n consumption Jewel:" + ((status[BattleBonus.UsedJewelRate] != currentStatus[BattleBonus.UsedJewelRate]) ? (status[BattleBonus.UsedJewelRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.UsedJewelRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.GainJewel] != 0)
                                 {
                                     // This line and the count or turn lines below have no "％"
                                     // sign, unlike the rate lines around them.
-                                    text = text + "\n acquisition Jewel:" + (((int)status[BattleBonus.GainJewel] != (int)currentStatus[BattleBonus.GainJewel]) ? (status[BattleBonus.GainJewel] + " > ") : string.Empty) + currentStatus[BattleBonus.GainJewel];
+                                    text = text + "\n acquisition Jewel:" + ((status[BattleBonus.GainJewel] != currentStatus[BattleBonus.GainJewel]) ? (status[BattleBonus.GainJewel] + " > ") : string.Empty) + currentStatus[BattleBonus.GainJewel];
                                 }
                                 if (currentStatus[BattleBonus.GutsRate] != 0)
                                 {
-                                    text = text + "\n probability of survival:" + (((int)status[BattleBonus.GutsRate] != (int)currentStatus[BattleBonus.GutsRate]) ? (status[BattleBonus.GutsRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.GutsRate] + "％";
+                                    text = text + "\n probability of survival:" + ((status[BattleBonus.GutsRate] != currentStatus[BattleBonus.GutsRate]) ? (status[BattleBonus.GutsRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.GutsRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.AutoJewel] != 0)
                                 {
@@ -403,99 +401,99 @@ namespace SRPG
                                 }
                                 if (currentStatus[BattleBonus.ActionCount] != 0)
                                 {
-                                    text = text + "\n additional action number of times:" + (((int)status[BattleBonus.ActionCount] != (int)currentStatus[BattleBonus.ActionCount]) ? (status[BattleBonus.ActionCount] + " > ") : string.Empty) + currentStatus[BattleBonus.ActionCount];
+                                    text = text + "\n additional action number of times:" + ((status[BattleBonus.ActionCount] != currentStatus[BattleBonus.ActionCount]) ? (status[BattleBonus.ActionCount] + " > ") : string.Empty) + currentStatus[BattleBonus.ActionCount];
                                 }
                                 if (currentStatus[BattleBonus.ChargeTimeRate] != 0)
                                 {
-                                    text = text + "\n charge time correction:" + (((int)status[BattleBonus.ChargeTimeRate] != (int)currentStatus[BattleBonus.ChargeTimeRate]) ? (status[BattleBonus.ChargeTimeRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.ChargeTimeRate] + "％";
+                                    text = text + "\n charge time correction:" + ((status[BattleBonus.ChargeTimeRate] != currentStatus[BattleBonus.ChargeTimeRate]) ? (status[BattleBonus.ChargeTimeRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.ChargeTimeRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.CastTimeRate] != 0)
                                 {
-                                    text = text + "\n cast time correction:" + (((int)status[BattleBonus.CastTimeRate] != (int)currentStatus[BattleBonus.CastTimeRate]) ? (status[BattleBonus.CastTimeRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.CastTimeRate] + "％";
+                                    text = text + "\n cast time correction:" + ((status[BattleBonus.CastTimeRate] != currentStatus[BattleBonus.CastTimeRate]) ? (status[BattleBonus.CastTimeRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.CastTimeRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.BuffTurn] != 0)
                                 {
-                                    text = text + "\n buff effect turn:" + (((int)status[BattleBonus.BuffTurn] != (int)currentStatus[BattleBonus.BuffTurn]) ? (status[BattleBonus.BuffTurn] + " > ") : string.Empty) + currentStatus[BattleBonus.BuffTurn];
+                                    text = text + "\n buff effect turn:" + ((status[BattleBonus.BuffTurn] != currentStatus[BattleBonus.BuffTurn]) ? (status[BattleBonus.BuffTurn] + " > ") : string.Empty) + currentStatus[BattleBonus.BuffTurn];
                                 }
                                 if (currentStatus[BattleBonus.DebuffTurn] != 0)
                                 {
-                                    text = text + "\n debuff effect turn:" + (((int)status[BattleBonus.DebuffTurn] != (int)currentStatus[BattleBonus.DebuffTurn]) ? (status[BattleBonus.DebuffTurn] + " > ") : string.Empty) + currentStatus[BattleBonus.DebuffTurn];
+                                    text = text + "\n debuff effect turn:" + ((status[BattleBonus.DebuffTurn] != currentStatus[BattleBonus.DebuffTurn]) ? (status[BattleBonus.DebuffTurn] + " > ") : string.Empty) + currentStatus[BattleBonus.DebuffTurn];
                                 }
                                 if (currentStatus[BattleBonus.CombinationRange] != 0)
                                 {
-                                    text = text + "\n cooperation range:" + (((int)status[BattleBonus.CombinationRange] != (int)currentStatus[BattleBonus.CombinationRange]) ? (status[BattleBonus.CombinationRange] + " > ") : string.Empty) + currentStatus[BattleBonus.CombinationRange];
+                                    text = text + "\n cooperation range:" + ((status[BattleBonus.CombinationRange] != currentStatus[BattleBonus.CombinationRange]) ? (status[BattleBonus.CombinationRange] + " > ") : string.Empty) + currentStatus[BattleBonus.CombinationRange];
                                 }
                                 if (currentStatus[BattleBonus.HpCostRate] != 0)
                                 {
-                                    text = text + "\n HP consumption correction:" + (((int)status[BattleBonus.HpCostRate] != (int)currentStatus[BattleBonus.HpCostRate]) ? (status[BattleBonus.HpCostRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.HpCostRate] + "％";
+                                    text = text + "\n HP consumption correction:" + ((status[BattleBonus.HpCostRate] != currentStatus[BattleBonus.HpCostRate]) ? (status[BattleBonus.HpCostRate] + "％ > ") : string.Empty) + currentStatus[BattleBonus.HpCostRate] + "％";
                                 }
                                 if (currentStatus[BattleBonus.SkillUseCount] != 0)
                                 {
-                                    text = text + "\n skill number of times of use:" + (((int)status[BattleBonus.SkillUseCount] != (int)currentStatus[BattleBonus.SkillUseCount]) ? (status[BattleBonus.SkillUseCount] + " > ") : string.Empty) + currentStatus[BattleBonus.SkillUseCount];
+                                    text = text + "\n skill number of times of use:" + ((status[BattleBonus.SkillUseCount] != currentStatus[BattleBonus.SkillUseCount]) ? (status[BattleBonus.SkillUseCount] + " > ") : string.Empty) + currentStatus[BattleBonus.SkillUseCount];
                                 }
                                 if (currentStatus[BattleBonus.PoisonDamage] != 0)
                                 {
-                                    text = text + "\n poison percentage Damage:" + (((int)status[BattleBonus.PoisonDamage] != (int)currentStatus[BattleBonus.PoisonDamage]) ? (status[BattleBonus.PoisonDamage] + "％ > ") : string.Empty) + currentStatus[BattleBonus.PoisonDamage] + "％";
+                                    text = text + "\n poison percentage Damage:" + ((status[BattleBonus.PoisonDamage] != currentStatus[BattleBonus.PoisonDamage]) ? (status[BattleBonus.PoisonDamage] + "％ > ") : string.Empty) + currentStatus[BattleBonus.PoisonDamage] + "％";
                                 }
                                 if (currentStatus[BattleBonus.PoisonTurn] != 0)
                                 {
-                                    text = text + "\n poison effect turn:" + (((int)status[BattleBonus.PoisonTurn] != (int)currentStatus[BattleBonus.PoisonTurn]) ? (status[BattleBonus.PoisonTurn] + " > ") : string.Empty) + currentStatus[BattleBonus.PoisonTurn];
+                                    text = text + "\n poison effect turn:" + ((status[BattleBonus.PoisonTurn] != currentStatus[BattleBonus.PoisonTurn]) ? (status[BattleBonus.PoisonTurn] + " > ") : string.Empty) + currentStatus[BattleBonus.PoisonTurn];
                                 }
                                 if (currentStatus[BattleBonus.Resist_Slash] != 0)
                                 {
-                                    text = text + "\n 斬撃－補正率　　：" + (((int)status[BattleBonus.Resist_Slash] != (int)currentStatus[BattleBonus.Resist_Slash]) ? (status[BattleBonus.Resist_Slash] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Slash];
+                                    text = text + "\n 斬撃－補正率　　：" + ((status[BattleBonus.Resist_Slash] != currentStatus[BattleBonus.Resist_Slash]) ? (status[BattleBonus.Resist_Slash] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Slash];
                                 }
                                 if (currentStatus[BattleBonus.Resist_Pierce] != 0)
                                 {
-                                    text = text + "\n 刺突－補正率　　：" + (((int)status[BattleBonus.Resist_Pierce] != (int)currentStatus[BattleBonus.Resist_Pierce]) ? (status[BattleBonus.Resist_Pierce] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Pierce];
+                                    text = text + "\n 刺突－補正率　　：" + ((status[BattleBonus.Resist_Pierce] != currentStatus[BattleBonus.Resist_Pierce]) ? (status[BattleBonus.Resist_Pierce] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Pierce];
                                 }
                                 if (currentStatus[BattleBonus.Resist_Blow] != 0)
                                 {
-                                    text = text + "\n 打撃－補正率　　：" + (((int)status[BattleBonus.Resist_Blow] != (int)currentStatus[BattleBonus.Resist_Blow]) ? (status[BattleBonus.Resist_Blow] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Blow];
+                                    text = text + "\n 打撃－補正率　　：" + ((status[BattleBonus.Resist_Blow] != currentStatus[BattleBonus.Resist_Blow]) ? (status[BattleBonus.Resist_Blow] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Blow];
                                 }
                                 if (currentStatus[BattleBonus.Resist_Shot] != 0)
                                 {
-                                    text = text + "\n 射撃－補正率　　：" + (((int)status[BattleBonus.Resist_Shot] != (int)currentStatus[BattleBonus.Resist_Shot]) ? (status[BattleBonus.Resist_Shot] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Shot];
+                                    text = text + "\n 射撃－補正率　　：" + ((status[BattleBonus.Resist_Shot] != currentStatus[BattleBonus.Resist_Shot]) ? (status[BattleBonus.Resist_Shot] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Shot];
                                 }
                                 if (currentStatus[BattleBonus.Resist_Magic] != 0)
                                 {
-                                    text = text + "\n 魔法－補正率　　：" + (((int)status[BattleBonus.Resist_Magic] != (int)currentStatus[BattleBonus.Resist_Magic]) ? (status[BattleBonus.Resist_Magic] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Magic];
+                                    text = text + "\n 魔法－補正率　　：" + ((status[BattleBonus.Resist_Magic] != currentStatus[BattleBonus.Resist_Magic]) ? (status[BattleBonus.Resist_Magic] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Magic];
                                 }
                                 if (currentStatus[BattleBonus.Resist_Reaction] != 0)
                                 {
-                                    text = text + "\n 反撃－補正率　　：" + (((int)status[BattleBonus.Resist_Reaction] != (int)currentStatus[BattleBonus.Resist_Reaction]) ? (status[BattleBonus.Resist_Reaction] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Reaction];
+                                    text = text + "\n 反撃－補正率　　：" + ((status[BattleBonus.Resist_Reaction] != currentStatus[BattleBonus.Resist_Reaction]) ? (status[BattleBonus.Resist_Reaction] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Reaction];
                                 }
                                 if (currentStatus[BattleBonus.Resist_Jump] != 0)
                                 {
-                                    text = text + "\n 跳躍－補正率　　：" + (((int)status[BattleBonus.Resist_Jump] != (int)currentStatus[BattleBonus.Resist_Jump]) ? (status[BattleBonus.Resist_Jump] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Jump];
+                                    text = text + "\n 跳躍－補正率　　：" + ((status[BattleBonus.Resist_Jump] != currentStatus[BattleBonus.Resist_Jump]) ? (status[BattleBonus.Resist_Jump] + " > ") : string.Empty) + currentStatus[BattleBonus.Resist_Jump];
                                 }
                                 if (currentStatus[BattleBonus.Avoid_Slash] != 0)
                                 {
-                                    text = text + "\n 斬撃回避率　　　：" + (((int)status[BattleBonus.Avoid_Slash] != (int)currentStatus[BattleBonus.Avoid_Slash]) ? (status[BattleBonus.Avoid_Slash] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Slash];
+                                    text = text + "\n 斬撃回避率　　　：" + ((status[BattleBonus.Avoid_Slash] != currentStatus[BattleBonus.Avoid_Slash]) ? (status[BattleBonus.Avoid_Slash] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Slash];
                                 }
                                 if (currentStatus[BattleBonus.Avoid_Pierce] != 0)
                                 {
-                                    text = text + "\n 刺突回避率　　　：" + (((int)status[BattleBonus.Avoid_Pierce] != (int)currentStatus[BattleBonus.Avoid_Pierce]) ? (status[BattleBonus.Avoid_Pierce] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Pierce];
+                                    text = text + "\n 刺突回避率　　　：" + ((status[BattleBonus.Avoid_Pierce] != currentStatus[BattleBonus.Avoid_Pierce]) ? (status[BattleBonus.Avoid_Pierce] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Pierce];
                                 }
                                 if (currentStatus[BattleBonus.Avoid_Blow] != 0)
                                 {
-                                    text = text + "\n 打撃回避率　　　：" + (((int)status[BattleBonus.Avoid_Blow] != (int)currentStatus[BattleBonus.Avoid_Blow]) ? (status[BattleBonus.Avoid_Blow] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Blow];
+                                    text = text + "\n 打撃回避率　　　：" + ((status[BattleBonus.Avoid_Blow] != currentStatus[BattleBonus.Avoid_Blow]) ? (status[BattleBonus.Avoid_Blow] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Blow];
                                 }
                                 if (currentStatus[BattleBonus.Avoid_Shot] != 0)
                                 {
-                                    text = text + "\n 射撃回避率　　　：" + (((int)status[BattleBonus.Avoid_Shot] != (int)currentStatus[BattleBonus.Avoid_Shot]) ? (status[BattleBonus.Avoid_Shot] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Shot];
+                                    text = text + "\n 射撃回避率　　　：" + ((status[BattleBonus.Avoid_Shot] != currentStatus[BattleBonus.Avoid_Shot]) ? (status[BattleBonus.Avoid_Shot] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Shot];
                                 }
                                 if (currentStatus[BattleBonus.Avoid_Magic] != 0)
                                 {
-                                    text = text + "\n 魔法回避率　　　：" + (((int)status[BattleBonus.Avoid_Magic] != (int)currentStatus[BattleBonus.Avoid_Magic]) ? (status[BattleBonus.Avoid_Magic] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Magic];
+                                    text = text + "\n 魔法回避率　　　：" + ((status[BattleBonus.Avoid_Magic] != currentStatus[BattleBonus.Avoid_Magic]) ? (status[BattleBonus.Avoid_Magic] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Magic];
                                 }
                                 if (currentStatus[BattleBonus.Avoid_Reaction] != 0)
                                 {
-                                    text = text + "\n 反撃回避率　　　：" + (((int)status[BattleBonus.Avoid_Reaction] != (int)currentStatus[BattleBonus.Avoid_Reaction]) ? (status[BattleBonus.Avoid_Reaction] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Reaction];
+                                    text = text + "\n 反撃回避率　　　：" + ((status[BattleBonus.Avoid_Reaction] != currentStatus[BattleBonus.Avoid_Reaction]) ? (status[BattleBonus.Avoid_Reaction] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Reaction];
                                 }
                                 if (currentStatus[BattleBonus.Avoid_Jump] != 0)
                                 {
-                                    text = text + "\n 跳躍回避率　　　：" + (((int)status[BattleBonus.Avoid_Jump] != (int)currentStatus[BattleBonus.Avoid_Jump]) ? (status[BattleBonus.Avoid_Jump] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Jump];
+                                    text = text + "\n 跳躍回避率　　　：" + ((status[BattleBonus.Avoid_Jump] != currentStatus[BattleBonus.Avoid_Jump]) ? (status[BattleBonus.Avoid_Jump] + " > ") : string.Empty) + currentStatus[BattleBonus.Avoid_Jump];
                                 }
                                 // Lists each buff attached to the unit, numbered from 1 in list
                                 // order.
@@ -615,7 +613,7 @@ namespace SRPG
                                     // priority.
                                     if ((attachment.skill != null) && !string.IsNullOrEmpty(attachment.skill.SkillParam.tokkou))
                                     {
-                                        int tokkouDamageRate = (int) GameManager.GetInstanceDirect().MasterParam.FixParam.TokkouDamageRate;
+                                        int tokkouDamageRate = GameManager.GetInstanceDirect().MasterParam.FixParam.TokkouDamageRate;
                                         if (attachment.skill.SkillParam.tk_rate != 0)
                                         {
                                             tokkouDamageRate = attachment.skill.SkillParam.tk_rate;
@@ -1323,7 +1321,7 @@ namespace SRPG
                                         // the enemy count.
                                         if ((unitCondition == EUnitCondition.Rage) && !wasSet)
                                         {
-                                            effect.user = battle.Enemys[((int) battle.GetRandom()) % battle.Enemys.Count];
+                                            effect.user = battle.Enemys[battle.GetRandom() % battle.Enemys.Count];
                                         }
                                         // The change goes through SetCondAttachment instead of
                                         // setting flags directly, so the unit handles the cure or
