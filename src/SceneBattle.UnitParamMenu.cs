@@ -15,11 +15,11 @@ namespace SRPG
             /// </summary>
             public void Update(BattleCore battle)
             {
-                if (((battle != null) && (battle.Units != null)) && (battle.Units.Count != 0))
+                if (battle != null && battle.Units != null && battle.Units.Count != 0)
                 {
                     // Sizing happens before the area opens, so the whole overlay is drawn at one
                     // size for this pass.
-                    BattleDebugMenu.AutoResize(760, 460);
+                    BattleDebugMenu.AutoResize(BattleDebugMenu.DEBUG_SCREEN_W, BattleDebugMenu.DEBUG_SCREEN_H);
                     // The area, scroll view, vertical group and horizontal rows opened here must
                     // be closed in reverse order on every path through the method. IMGUI reports a
                     // layout mismatch if any Begin is left without its End.
@@ -1205,8 +1205,7 @@ namespace SRPG
                                             text = text + "回復無効";
                                             break;
                                     }
-                                    ESkillCondition condition = condAttachment.UseCondition;
-                                    if (condition == ESkillCondition.Dying)
+                                    if (condAttachment.UseCondition == ESkillCondition.Dying)
                                     {
                                         text = text + "(Dying when triggered)";
                                     }
