@@ -24,11 +24,11 @@ namespace SRPG
 
 		private void Awake()
 		{
-			var cnvs = GetComponent<Canvas>();
+			var canvas = GetComponent<Canvas>();
 
-			cnvs.renderMode  = RenderMode.ScreenSpaceOverlay;
+			canvas.renderMode  = RenderMode.ScreenSpaceOverlay;
 			// High sorting order keeps the overlay above other screen-space canvases.
-			cnvs.sortingOrder = 32000;
+			canvas.sortingOrder = 32000;
 
 			var img = base.gameObject.AddComponent<RawImage>();
 
@@ -277,8 +277,7 @@ namespace SRPG
 				// Tab labels come from the enum names, so their order must match MenuState's
 				// declaration order.
 				var names = Enum.GetNames(typeof(MenuState)).ToArray();
-				var menuIndex = (int)mMenuState;
-				mMenuState = (MenuState)GUILayout.Toolbar(menuIndex, names);
+				mMenuState = (MenuState)GUILayout.Toolbar((int)mMenuState, names);
 				GUILayout.EndHorizontal();
 
 				GUILayout.BeginVertical();
@@ -307,20 +306,19 @@ namespace SRPG
 
 			void updateAbility(Unit unit)
 			{
-				var names = unit.UnitData.LearnAbilitys;
-				var unactives = unit.BattleAbilitys;
+				var learnedAbilities = unit.UnitData.LearnAbilitys;
+				var battleAbilities = unit.BattleAbilitys;
 				GUILayout.Box("Learning already");
 				GUILayout.BeginVertical();
-				for (int i = 0; i < names.Count; i++)
+				for (int i = 0; i < learnedAbilities.Count; i++)
 				{
-					var ability = names[i];
-					if (GUILayout.Button(ability.AbilityName) && unactives.Count > 0)
+					var ability = learnedAbilities[i];
+					if (GUILayout.Button(ability.AbilityName) && battleAbilities.Count > 0)
 					{
-						var tmp = ability;
 						// Swaps the clicked learned ability with the first battle ability in
 						// place; with no battle ability the click does nothing.
-						names[i] = unactives[0];
-						unactives[0] = tmp;
+						learnedAbilities[i] = battleAbilities[0];
+						battleAbilities[0] = ability;
 					}
 				}
 				GUILayout.EndVertical();
@@ -328,7 +326,7 @@ namespace SRPG
 				GUILayout.Box("Available");
 				GUILayout.BeginVertical();
 				// These buttons only list the abilities and do nothing when clicked.
-				foreach (var ability in unactives)
+				foreach (var ability in battleAbilities)
 				{
 					GUILayout.Button(ability.AbilityName);
 				}
@@ -354,7 +352,7 @@ namespace SRPG
 				mConditionScrollPosition = GUILayout.BeginScrollView(mConditionScrollPosition, false, true, GUIStyle.none, GUI.skin.verticalScrollbar, style);
 
 				GUILayout.BeginVertical();
-				var masterParam = GameManager.Instance.MasterParam.FixParam;
+				var fixParam = GameManager.Instance.MasterParam.FixParam;
 				foreach (var cond in conditions)
 				{
 					var prev = unit.IsUnitCondition(cond);
@@ -367,7 +365,7 @@ namespace SRPG
 						condAtt.user = null;
 						// The default turn count for each condition comes from the master FixParam
 						// table.
-						condAtt.turn = masterParam.DefaultCondTurns[cond];
+						condAtt.turn = fixParam.DefaultCondTurns[cond];
 						condAtt.skill = null;
 						condAtt.CheckTarget = unit;
 						condAtt.CheckTiming = EffectCheckTimings.ActionStart;
@@ -379,7 +377,7 @@ namespace SRPG
 						{
 							// Rage needs a source unit, so a random enemy is chosen; this requires
 							// battle.Enemys to be non-empty.
-							condAtt.user = battle.Enemys[(int)battle.GetRandom() % battle.Enemys.Count];
+							condAtt.user = battle.Enemys[battle.GetRandom() % battle.Enemys.Count];
 						}
 
 						unit.SetCondAttachment(condAtt);
@@ -387,12 +385,12 @@ namespace SRPG
 				}
 
 				// Only the first controller bound to this unit gets its status icons refreshed.
-				var imageInstances = TacticsUnitController.Instances;
-				for (int i = 0; i < imageInstances.Count; i++)
+				var controllers = TacticsUnitController.Instances;
+				for (int i = 0; i < controllers.Count; i++)
 				{
-					if (imageInstances[i] != null && imageInstances[i].Unit == unit)
+					if (controllers[i] != null && controllers[i].Unit == unit)
 					{
-						imageInstances[i].UpdateBadStatus();
+						controllers[i].UpdateBadStatus();
 						break;
 					}
 				}

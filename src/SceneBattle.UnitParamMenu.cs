@@ -1289,12 +1289,12 @@ namespace SRPG
                                 // bit, from 1 << 0 up to 1 << (name count - 1). For example, i = 3
                                 // gives the value 8. A name whose value is not such a bit would
                                 // not be reached by this loop.
-                                int length = Enum.GetNames(typeof(EUnitCondition)).Length;
+                                int conditionCount = Enum.GetNames(typeof(EUnitCondition)).Length;
                                 // The master FixParam is read once per pass and used to get the
                                 // default turn count for each toggled condition.
                                 FixParam fixParam = MonoSingleton<GameManager>.Instance.MasterParam.FixParam;
                                 GUILayout.BeginVertical(new GUILayoutOption[0]);
-                                for (int i = 0; i < length; i++)
+                                for (int i = 0; i < conditionCount; i++)
                                 {
                                     EUnitCondition unitCondition = (EUnitCondition)(1 << i);
                                     bool wasSet = unit.IsUnitCondition(unitCondition);
