@@ -165,9 +165,9 @@ namespace SRPG
 
 		private GameObject AddChild(string name)
 		{
-			GameObject obj = new GameObject(name);
-			obj.transform.SetParent(this.transform, false);
-			return obj;
+			GameObject child = new GameObject(name);
+			child.transform.SetParent(this.transform, false);
+			return child;
 		}
 
 		private void DestroyUI()

@@ -140,10 +140,10 @@ namespace SRPG
 
 		private GameObject AddChild(string name, bool active)
 		{
-			GameObject obj = new GameObject(name);
-			obj.transform.SetParent(this.transform);
-			obj.SetActive(active);
-			return obj;
+			GameObject child = new GameObject(name);
+			child.transform.SetParent(this.transform);
+			child.SetActive(active);
+			return child;
 		}
 
 		public void SetupUnit(Unit unit)
@@ -163,12 +163,12 @@ namespace SRPG
 
 		private static GameObject CreateScreenObject(Canvas canvas, GameObject template, string name)
 		{
-			GameObject obj = template != null ? UnityEngine.Object.Instantiate(template) : new GameObject(name);
-			obj.name = name;
-			if (obj.GetComponent<RectTransform>() == null)
-				obj.AddComponent<RectTransform>();
-			obj.transform.SetParent(canvas.transform);
-			return obj;
+			GameObject screenObject = template != null ? UnityEngine.Object.Instantiate(template) : new GameObject(name);
+			screenObject.name = name;
+			if (screenObject.GetComponent<RectTransform>() == null)
+				screenObject.AddComponent<RectTransform>();
+			screenObject.transform.SetParent(canvas.transform);
+			return screenObject;
 		}
 
 		// ---- HP gauge ----
