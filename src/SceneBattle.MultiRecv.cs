@@ -179,13 +179,13 @@ namespace SRPG
 		}
 
 		// The replay logs the same line every frame while it waits; a line is shown once.
-		private void MultiPlayLog(string s)
+		private void MultiPlayLog(string line)
 		{
-			if (s != this.mLastMultiPlayLog)
+			if (line != this.mLastMultiPlayLog)
 			{
-				DebugUtility.Log(s);
+				DebugUtility.Log(line);
 			}
-			this.mLastMultiPlayLog = s;
+			this.mLastMultiPlayLog = line;
 		}
 
 		/// <summary>Tells the room that the player with playerIndex broke a rule.</summary>
