@@ -25,7 +25,7 @@ namespace SRPG
 			this.mItems.Clear();
 			BattleCore battle = SceneBattle.Instance.Battle;
 			List<Unit> units = battle.Units.FindAll(u => u.IsEntry && !u.IsSub && !u.IsDead && u != battle.CurrentUnit);
-			units.Sort((a, b) => ((int)b.CurrentStatus.param.spd).CompareTo((int)a.CurrentStatus.param.spd));
+			units.Sort((a, b) => b.CurrentStatus.param.spd.CompareTo(a.CurrentStatus.param.spd));
 			if (battle.CurrentUnit != null)
 				units.Insert(0, battle.CurrentUnit);
 			for (int i = offset; i < units.Count; i++)
