@@ -9,7 +9,7 @@ namespace SRPG
 	{
 		private Unit mUnit;
 
-		public BattleAbilityList(Unit unit, List<AbilityData> abilitys) : base(new List<AbilityData>(abilitys))
+		public BattleAbilityList(Unit unit, List<AbilityData> abilities) : base(new List<AbilityData>(abilities))
 		{
 			this.mUnit = unit;
 		}

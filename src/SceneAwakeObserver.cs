@@ -11,17 +11,17 @@ namespace SRPG
 
 		private static readonly List<SceneEvent> mListeners = new List<SceneEvent>();
 
-		public static void AddListener(SceneEvent e)
+		public static void AddListener(SceneEvent listener)
 		{
-			mListeners.Add(e);
+			mListeners.Add(listener);
 		}
 
 		public static void Invoke(GameObject sceneRoot)
 		{
 			SceneEvent[] listeners = mListeners.ToArray();
 			mListeners.Clear();
-			foreach (SceneEvent e in listeners)
-				e(sceneRoot);
+			foreach (SceneEvent listener in listeners)
+				listener(sceneRoot);
 		}
 	}
 }

@@ -45,21 +45,21 @@ namespace SRPG
 		/// <summary>Lights the cells that are true in grid on the layer, in color.</summary>
 		public void ShowGridLayer(int layer, GridMap<bool> grid, Color color, bool animate)
 		{
-			GameObject obj;
-			if (!this.mLayers.TryGetValue(layer, out obj))
+			GameObject layerObject;
+			if (!this.mLayers.TryGetValue(layer, out layerObject))
 			{
-				obj = new GameObject("GridLayer" + layer);
-				obj.transform.SetParent(this.mGridMesh.transform);
-				this.mLayers[layer] = obj;
+				layerObject = new GameObject("GridLayer" + layer);
+				layerObject.transform.SetParent(this.mGridMesh.transform);
+				this.mLayers[layer] = layerObject;
 			}
-			obj.SetActive(true);
+			layerObject.SetActive(true);
 		}
 
 		public void HideGridLayer(int layer)
 		{
-			GameObject obj;
-			if (this.mLayers.TryGetValue(layer, out obj))
-				obj.SetActive(false);
+			GameObject layerObject;
+			if (this.mLayers.TryGetValue(layer, out layerObject))
+				layerObject.SetActive(false);
 		}
 	}
 }

@@ -39,10 +39,10 @@ namespace SRPG
 
 		public static GameObject CreateButton(Transform parent, string name, UnityAction onClick)
 		{
-			GameObject obj = new GameObject(name);
-			obj.transform.SetParent(parent);
-			obj.AddComponent<Button>().onClick.AddListener(onClick);
-			return obj;
+			GameObject button = new GameObject(name);
+			button.transform.SetParent(parent);
+			button.AddComponent<Button>().onClick.AddListener(onClick);
+			return button;
 		}
 
 		public static void ShowView(GameObject view, bool show)
