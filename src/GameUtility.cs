@@ -59,7 +59,7 @@ namespace SRPG
 			mFader.Remaining = time;
 		}
 
-		// The stand-in screen never dims, so there is no sleep setting to restore.
+		// The screen never dims, so there is no sleep setting to restore.
 		public static void SetDefaultSleepSetting()
 		{
 		}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace SRPG
 {
-	/// <summary>Destroys its effect object once the (placeholder) effect has played.</summary>
+	/// <summary>Destroys its effect object once the effect has played.</summary>
 	public class OneShotParticle : MonoBehaviour
 	{
 		private const float Duration = 1f;
