@@ -209,12 +209,12 @@ namespace UnityEngine
 			r.Normalize();
 			Vector3 u = Vector3.Cross(f, r);
 			// Rows r, u, f map x, y, z onto them (System.Numerics is row-vector).
-			return Q(System.Numerics.Quaternion.Normalize(System.Numerics.Quaternion.CreateFromRotationMatrix(
+			return FromNumerics(System.Numerics.Quaternion.Normalize(System.Numerics.Quaternion.CreateFromRotationMatrix(
 				new System.Numerics.Matrix4x4(r.x, r.y, r.z, 0f, u.x, u.y, u.z, 0f, f.x, f.y, f.z, 0f, 0f, 0f, 0f, 1f))));
 		}
 
-		internal System.Numerics.Quaternion N() { return new System.Numerics.Quaternion(x, y, z, w); }
-		static Quaternion Q(System.Numerics.Quaternion n) { return new Quaternion(n.X, n.Y, n.Z, n.W); }
+		internal System.Numerics.Quaternion ToNumerics() { return new System.Numerics.Quaternion(x, y, z, w); }
+		static Quaternion FromNumerics(System.Numerics.Quaternion n) { return new Quaternion(n.X, n.Y, n.Z, n.W); }
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
@@ -232,7 +232,7 @@ namespace UnityEngine
 
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
 		{
-			return Q(System.Numerics.Quaternion.Normalize(System.Numerics.Quaternion.Slerp(a.N(), b.N(), Mathf.Clamp01(t))));
+			return FromNumerics(System.Numerics.Quaternion.Normalize(System.Numerics.Quaternion.Slerp(a.ToNumerics(), b.ToNumerics(), Mathf.Clamp01(t))));
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -271,7 +271,7 @@ namespace UnityEngine
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			return new Matrix4x4() { mM = System.Numerics.Matrix4x4.CreateScale(s.x, s.y, s.z)
-				* System.Numerics.Matrix4x4.CreateFromQuaternion(q.N()) * System.Numerics.Matrix4x4.CreateTranslation(pos.x, pos.y, pos.z) };
+				* System.Numerics.Matrix4x4.CreateFromQuaternion(q.ToNumerics()) * System.Numerics.Matrix4x4.CreateTranslation(pos.x, pos.y, pos.z) };
 		}
 	}
 

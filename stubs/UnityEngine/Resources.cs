@@ -38,14 +38,14 @@ namespace UnityEngine
 				return null;
 			Array.Sort(files, StringComparer.Ordinal);
 			string text = File.ReadAllText(files[0]);
-			Object a = new TextAsset(text);
+			Object asset = new TextAsset(text);
 			if (data)
 			{
-				a = ScriptableObject.CreateInstance(systemTypeInstance);
-				JsonUtility.FromJsonOverwrite(text, a);
+				asset = ScriptableObject.CreateInstance(systemTypeInstance);
+				JsonUtility.FromJsonOverwrite(text, asset);
 			}
-			a.name = Path.GetFileName(full);
-			return a;
+			asset.name = Path.GetFileName(full);
+			return asset;
 		}
 
 		public static void UnloadAsset(Object assetToUnload) { }
