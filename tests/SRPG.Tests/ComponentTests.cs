@@ -95,40 +95,40 @@ namespace SRPG.Tests
 		[Fact]
 		public void UnitController_HPGaugeAndShakeRunOverTheirTime()
 		{
-			TacticsUnitController unit = new GameObject("Unit").AddComponent<TacticsUnitController>();
+			TacticsUnitController controller = new GameObject("Unit").AddComponent<TacticsUnitController>();
 
-			unit.UpdateHPRelative(50, 0.5f);
-			Assert.True(unit.IsHPGaugeChanging);
+			controller.UpdateHPRelative(50, 0.5f);
+			Assert.True(controller.IsHPGaugeChanging);
 			EngineHost.RunFrames(3, 0.1f);
-			Assert.Equal(30, unit.VisibleHPValue);
-			Assert.True(unit.IsHPGaugeChanging);
+			Assert.Equal(30, controller.VisibleHPValue);
+			Assert.True(controller.IsHPGaugeChanging);
 			EngineHost.RunFrames(3, 0.1f);
-			Assert.Equal(50, unit.VisibleHPValue);
-			Assert.False(unit.IsHPGaugeChanging);
-			unit.UpdateHPRelative(-20, 0f);
-			Assert.Equal(30, unit.VisibleHPValue);
-			Assert.False(unit.IsHPGaugeChanging);
+			Assert.Equal(50, controller.VisibleHPValue);
+			Assert.False(controller.IsHPGaugeChanging);
+			controller.UpdateHPRelative(-20, 0f);
+			Assert.Equal(30, controller.VisibleHPValue);
+			Assert.False(controller.IsHPGaugeChanging);
 
 			Vector3 rest = new Vector3(2.5f, 1f, 3.5f);
-			unit.InitShake(rest, EUnitDirection.PositiveX.ToVector());
-			Assert.False(unit.ShakeStart);
+			controller.InitShake(rest, EUnitDirection.PositiveX.ToVector());
+			Assert.False(controller.ShakeStart);
 			float last = 0f;
 			bool moved = false;
-			for (int i = 0; i < 20 && !unit.IsShakeEnd(); i++)
+			for (int i = 0; i < 20 && !controller.IsShakeEnd(); i++)
 			{
 				EngineHost.RunFrame(0.05f);
-				unit.AdvanceShake();
-				Assert.True(unit.GetShakeProgress() > last);
-				last = unit.GetShakeProgress();
-				moved |= unit.transform.position != rest;
+				controller.AdvanceShake();
+				Assert.True(controller.GetShakeProgress() > last);
+				last = controller.GetShakeProgress();
+				moved |= controller.transform.position != rest;
 				// The shake is sideways to the facing: x and y stay.
-				Assert.Equal(rest.x, unit.transform.position.x, 4);
-				Assert.Equal(rest.y, unit.transform.position.y, 4);
+				Assert.Equal(rest.x, controller.transform.position.x, 4);
+				Assert.Equal(rest.y, controller.transform.position.y, 4);
 			}
 			Assert.True(moved);
-			Assert.True(unit.IsShakeEnd());
-			Assert.Equal(1f, unit.GetShakeProgress());
-			Assert.Equal(rest, unit.transform.position);
+			Assert.True(controller.IsShakeEnd());
+			Assert.Equal(1f, controller.GetShakeProgress());
+			Assert.Equal(rest, controller.transform.position);
 		}
 	}
 }

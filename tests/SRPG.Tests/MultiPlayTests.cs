@@ -52,14 +52,14 @@ namespace SRPG.Tests
 
 		private List<JsonElement> Sent(int header)
 		{
-			List<JsonElement> list = new List<JsonElement>();
+			List<JsonElement> messages = new List<JsonElement>();
 			foreach (Room.Event ev in Room.Sent)
 			{
 				JsonElement json = JsonDocument.Parse(ev.Data).RootElement;
 				if (json.GetProperty("h").GetInt32() == header)
-					list.Add(json);
+					messages.Add(json);
 			}
-			return list;
+			return messages;
 		}
 
 		[Fact]
@@ -80,7 +80,7 @@ namespace SRPG.Tests
 			Assert.True(carl.IsActed);
 			Assert.True(orc.CurrentStatus.param.hp < orc.MaximumStatus.param.hp);
 			Assert.Empty(this.Sent(CHEAT_MOVE));
-			IntVector2 cell = this.mScene.CalcCoord(TacticsUnitController.Instances.Find(u => u.Unit == carl).transform.position);
+			IntVector2 cell = this.mScene.CalcCoord(TacticsUnitController.Instances.Find(c => c.Unit == carl).transform.position);
 			Assert.Equal(3, cell.x);
 		}
 
