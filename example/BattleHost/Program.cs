@@ -38,7 +38,7 @@ namespace BattleHost
 		private static EventScript.Sequence mSequence;
 		private static EventAction mShownAction;
 		private static int mSoundsShown;
-		private static string mScene;
+		private static string mSceneName;
 		private static int mSentShown;
 
 		private static int Main(string[] args)
@@ -86,14 +86,14 @@ namespace BattleHost
 			string line;
 			while ((line = input.ReadLine()) != null)
 			{
-				string[] w = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length == 0 || w[0].StartsWith("#"))
+				string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length == 0 || words[0].StartsWith("#"))
 					continue;
 				Console.WriteLine("> " + line.Trim());
-				switch (w[0])
+				switch (words[0])
 				{
 					case "frames":
-						RunFrames(int.Parse(w[1]), w.Length > 2 ? F(w[2]) : FrameTime);
+						RunFrames(int.Parse(words[1]), words.Length > 2 ? ParseFloat(words[2]) : FrameTime);
 						break;
 					case "click":
 						string name = line.Trim().Substring(6);
@@ -104,10 +104,10 @@ namespace BattleHost
 						RunFrames(1, FrameTime);
 						break;
 					case "tap":
-						Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[1]), F(w[2])), 0);
+						Drag(new Vector2(ParseFloat(words[1]), ParseFloat(words[2])), new Vector2(ParseFloat(words[1]), ParseFloat(words[2])), 0);
 						break;
 					case "drag":
-						Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4])), int.Parse(w[5]));
+						Drag(new Vector2(ParseFloat(words[1]), ParseFloat(words[2])), new Vector2(ParseFloat(words[3]), ParseFloat(words[4])), int.Parse(words[5]));
 						break;
 					case "gui":
 						foreach (GUIControlRecord control in EngineHost.LastGUIControls)
@@ -117,20 +117,20 @@ namespace BattleHost
 						PrintState();
 						break;
 					case "cell":
-						Console.WriteLine("  cell (" + w[1] + ", " + w[2] + ") screen " + Screen(SceneBattle.Instance.CalcGridCenter(int.Parse(w[1]), int.Parse(w[2]))));
+						Console.WriteLine("  cell (" + words[1] + ", " + words[2] + ") screen " + Screen(SceneBattle.Instance.CalcGridCenter(int.Parse(words[1]), int.Parse(words[2]))));
 						break;
 					case "play":
-						EventScript script = Resources.Load<EventScript>("Events/" + w[1]);
+						EventScript script = Resources.Load<EventScript>("Events/" + words[1]);
 						mSequence = script != null ? script.OnStart(0) : null;
-						Console.WriteLine(script != null ? "playing " + w[1] : "no event script " + w[1]);
+						Console.WriteLine(script != null ? "playing " + words[1] : "no event script " + words[1]);
 						ShowSequence();
 						break;
 					case "remote":
-						Remote(w);
+						Remote(words);
 						RunFrames(1, FrameTime);
 						break;
 					default:
-						Console.WriteLine("unknown command " + w[0]);
+						Console.WriteLine("unknown command " + words[0]);
 						break;
 				}
 			}
@@ -139,7 +139,7 @@ namespace BattleHost
 			return 0;
 		}
 
-		private static float F(string s)
+		private static float ParseFloat(string s)
 		{
 			return float.Parse(s, CultureInfo.InvariantCulture);
 		}
@@ -157,10 +157,10 @@ namespace BattleHost
 					Console.WriteLine("sound: " + SoundDevice.Speaker.Played[mSoundsShown++]);
 				while (mSentShown < Room.Sent.Count)
 					Console.WriteLine("sent: " + Encoding.UTF8.GetString(Room.Sent[mSentShown++].Data));
-				if (SceneManager.GetActiveScene().name != mScene)
+				if (SceneManager.GetActiveScene().name != mSceneName)
 				{
-					mScene = SceneManager.GetActiveScene().name;
-					Console.WriteLine("scene: " + mScene);
+					mSceneName = SceneManager.GetActiveScene().name;
+					Console.WriteLine("scene: " + mSceneName);
 				}
 			}
 		}
@@ -172,31 +172,31 @@ namespace BattleHost
 			player.Properties["start"] = true;
 		}
 
-		private static void Remote(string[] w)
+		private static void Remote(string[] words)
 		{
-			int id = int.Parse(w[2]);
+			int id = int.Parse(words[2]);
 			Unit unit = SceneBattle.Instance.Battle.CurrentUnit;
-			switch (w[1])
+			switch (words[1])
 			{
 				case "join":
-					Join(id, int.Parse(w[3]), false);
-					Room.Players.FindLast(p => p.ID == id).Properties["FUID"] = w.Length > 4 ? w[4] : null;
+					Join(id, int.Parse(words[3]), false);
+					Room.Players.FindLast(p => p.ID == id).Properties["FUID"] = words.Length > 4 ? words[4] : null;
 					break;
 				case "leave":
 					Room.Leave(id);
 					break;
 				case "send":
-					Room.SendAs(id, Encoding.UTF8.GetBytes(string.Join(" ", w, 3, w.Length - 3)));
+					Room.SendAs(id, Encoding.UTF8.GetBytes(string.Join(" ", words, 3, words.Length - 3)));
 					break;
 				// Commands: 1 MOVE_START, 12 ROUTE_POINT, 3 GRID_XY, 4 MOVE_END, 6 ENTRY_BATTLE, 8 UNIT_END.
 				case "move":
-					RemoteInput(id, unit, new int[] { 1, 12, 3, 4 }, int.Parse(w[3]), int.Parse(w[4]), (int)unit.Direction, "");
+					RemoteInput(id, unit, new int[] { 1, 12, 3, 4 }, int.Parse(words[3]), int.Parse(words[4]), (int)unit.Direction, "");
 					break;
 				case "attack":
-					RemoteInput(id, unit, new int[] { 6 }, int.Parse(w[3]), int.Parse(w[4]), (int)EBattleCommand.Attack, ",\"s\":[\"" + unit.GetAttackSkill().SkillParam.iname + "\"]");
+					RemoteInput(id, unit, new int[] { 6 }, int.Parse(words[3]), int.Parse(words[4]), (int)EBattleCommand.Attack, ",\"s\":[\"" + unit.GetAttackSkill().SkillParam.iname + "\"]");
 					break;
 				case "end":
-					RemoteInput(id, unit, new int[] { 8 }, unit.x, unit.y, (int)Enum.Parse(typeof(EUnitDirection), w[3]), "");
+					RemoteInput(id, unit, new int[] { 8 }, unit.x, unit.y, (int)Enum.Parse(typeof(EUnitDirection), words[3]), "");
 					break;
 				case "agree":
 					Room.Event mine = Room.Sent.FindLast(e => JsonDocument.Parse(e.Data).RootElement.GetProperty("h").GetInt32() == 4);
@@ -205,16 +205,16 @@ namespace BattleHost
 			}
 		}
 
-		// An input message of the current unit: the commands c, each on cell (x, y) with d.
-		private static void RemoteInput(int id, Unit unit, int[] c, int x, int y, int d, string more)
+		// An input message of the current unit: the commands, each on cell (x, y) with d.
+		private static void RemoteInput(int id, Unit unit, int[] commands, int x, int y, int d, string more)
 		{
 			SceneBattle scene = SceneBattle.Instance;
 			Vector3 p = scene.CalcGridCenter(x, y);
-			StringBuilder json = new StringBuilder("{\"h\":1,\"b\":" + scene.UnitStartCountTotal + ",\"uid\":" + scene.Battle.AllUnits.IndexOf(unit) + ",\"c\":[" + string.Join(",", c) + "]");
+			StringBuilder json = new StringBuilder("{\"h\":1,\"b\":" + scene.UnitStartCountTotal + ",\"uid\":" + scene.Battle.AllUnits.IndexOf(unit) + ",\"c\":[" + string.Join(",", commands) + "]");
 			object[] values = { x, y, d, p.x, p.z };
 			string[] names = { "gx", "gy", "d", "x", "z" };
 			for (int i = 0; i < names.Length; i++)
-				json.Append(",\"" + names[i] + "\":[" + string.Join(",", Array.ConvertAll(c, n => string.Format(CultureInfo.InvariantCulture, "{0}", values[i]))) + "]");
+				json.Append(",\"" + names[i] + "\":[" + string.Join(",", Array.ConvertAll(commands, n => string.Format(CultureInfo.InvariantCulture, "{0}", values[i]))) + "]");
 			Room.SendAs(id, Encoding.UTF8.GetBytes(json + more + "}"));
 		}
 
