@@ -159,7 +159,7 @@ namespace SRPG.Tests
 		}
 
 		[Fact]
-		public void UnitEnd_PoisonShakesThePopsItsDamageAndTheTurnEnds()
+		public void UnitEnd_PoisonShakesThenPopsItsDamageAndTheTurnEnds()
 		{
 			Unit carl = this.Unit("Carl");
 			carl.SetCondAttachment(new CondAttachment { user = carl, Condition = EUnitCondition.Poison, CondType = ConditionEffectTypes.FailCondition, turn = 3 });
